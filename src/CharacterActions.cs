@@ -864,7 +864,7 @@ public class CharacterActions : MonoBehaviour {
             // The attacker-to-target power ratio is clamped to 0.5..1. For example, 3000 vs 1000
             // gives 1, and 200 vs 1000 gives 0.5. The result is not used in the damage formula
             // below.
-            var n = characterStats.currentPowerLevel / targetStats.currentPowerLevel;
+            var n = (float)characterStats.currentPowerLevel / targetStats.currentPowerLevel;
 
             if (n > 1) {
                 n = 1;
