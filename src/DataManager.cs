@@ -118,8 +118,7 @@ public class DataManager : MonoBehaviour
     /// </summary>
     public static void ResetStats()
     {
-        // These reads are not used afterwards; the deletes below discard level and experience
-        // regardless.
+        // Level and experience are read before the deletes below and written back after them.
         int _level = (int)GetStat(DataManager.level);
         int _experience = (int)GetStat(DataManager.currentExp);
         int _expRequired = (int)GetStat(DataManager.expToLevelUp);
@@ -146,6 +145,9 @@ public class DataManager : MonoBehaviour
         CryptoPlayerPrefs.DeleteKey(DataManager.transformationLevel3);
 
         DataManager.SetStat(DataManager.powerPoints, DataManager.GetStat(DataManager.powerPointsPool));
+        DataManager.SetStat(DataManager.level, _level);
+        DataManager.SetStat(DataManager.currentExp, _experience);
+        DataManager.SetStat(DataManager.expToLevelUp, _expRequired);
 
 
         // Player Init
