@@ -1,0 +1,201 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuCustomizationTests
+{
+    [Fact]
+    public void StatLevelsCostPPUnlockByLevelAndTheStatsScreenShowsTheUpgradedValues()
+    {
+        Menu.Start();
+        Menu.SetPP(10);
+        DataManager.SetStat(DataManager.level, 3);
+        StatUpgrade power = null, luck = null;
+        Menu.Customization(c => { power = Menu.Stat(c, "Base Power Level", 2, 2); luck = Menu.Stat(c, "Luck", 2, 5); });
+        Stage.Frames(1);
+
+        Assert.True(power.unlocked.activeSelf);
+        Assert.True(luck.locked.activeSelf);
+        Assert.False(luck.unlocked.activeSelf);
+        for (int i = 0; i < 3; i++) { power.AddLevel(); Stage.Frames(1); }
+        power.RemoveLevel();
+        Assert.Equal(6f, Menu.PP);
+        Assert.Equal(2f, DataManager.GetStat("Base Power Level1"));
+        Assert.Equal(new[] { Color.white, Color.white, Color.black, Color.black, Color.black }, power.levelIcons.Select(i => i.color));
+
+        SceneManager.LoadScene("Customization");
+        var ui = Menu.Customization(c => Menu.Stat(c, "Base Power Level", 2, 2));
+        Stage.Frames(1);
+
+        Assert.Equal(2f, DataManager.GetStat(DataManager.basePowerLevelUpgrade));
+        Assert.Equal("48", ui.textBasePowerLevelStatus.text); // level 3 x 10 x (1 + 2 x 0.3)
+        Assert.Equal("90", ui.textFullPowerLevelStatus.text);
+        Assert.Equal("7", ui.textHealthStatus.text);
+        Assert.Equal("6/10", ui.textPowerPointsStatus.text);
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void AStatNeedsEnoughPPAndNeverPassesLevelFive()
+    {
+        Menu.Start();
+        Menu.SetPP(1);
+        StatUpgrade speed = null;
+        Menu.Customization(c => speed = Menu.Stat(c, "Speed", 2, 1));
+        Stage.Frames(1);
+
+        speed.AddLevel();
+        Stage.Frames(1);
+        Assert.Equal(0f, DataManager.GetStat("Speed1"));
+        Assert.Equal(1f, Menu.PP);
+        Assert.True(speed.notEnoughPP.activeSelf);
+        Assert.False(speed.ButtonAdd.gameObject.activeSelf);
+
+        Menu.SetPP(20);
+        for (int i = 0; i < 6; i++) { Stage.Frames(1); speed.AddLevel(); }
+        Stage.Frames(1);
+        Assert.Equal(5f, DataManager.GetStat("Speed1"));
+        Assert.Equal(10f, Menu.PP);
+        Assert.False(speed.ButtonAdd.gameObject.activeSelf);
+        Assert.True(speed.ButtonRemove.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnAbilityUnlocksByLevelAndIsEquippedForPPWithTheSlotHolderRefunded()
+    {
+        Menu.Start();
+        Menu.SetPP(4);
+        DataManager.SetStat(DataManager.level, 4);
+        DataManager.Equip(DataManager.rushAttack, "Rush - Other");
+        DataManager.SetStat("Current EquipedRush AttackAbility Value", 2);
+        Menu.Customization();
+        var rush = Menu.Ability("Rush Attack", "Rush - Dash Punch", 3, 5);
+        Stage.Frames(1);
+
+        Assert.True(rush.panels[0].activeSelf);
+        Assert.False(rush.panels[1].activeSelf);
+        rush.UpenHint(Menu.Hint);
+        Stage.Frames(1);
+        Assert.Contains("How to unlock", Stage.Texts());
+        Assert.Contains("Reach level 5", Stage.Texts());
+
+        DataManager.SetStat(DataManager.level, 5);
+        Stage.Frames(1);
+        Assert.True(rush.panels[1].activeSelf);
+        Assert.True(rush.buttons[0].activeSelf);
+        Assert.Contains("Dash Punch", Stage.Texts());
+        rush.Equip();
+        Stage.Frames(1);
+        Assert.Equal(3f, Menu.PP);
+        Assert.Equal("Rush - Dash Punch", DataManager.GetEquip(DataManager.rushAttack));
+        Assert.True(rush.buttons[1].activeSelf);
+        Assert.True(rush.buttons[2].activeSelf);
+
+        rush.Unequip();
+        Stage.Frames(1);
+        Assert.Equal(6f, Menu.PP);
+        Assert.Equal("", DataManager.GetEquip(DataManager.rushAttack));
+        Assert.True(rush.buttons[0].activeSelf);
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void TheComboSlotCannotBeEmptied()
+    {
+        Menu.Start();
+        Menu.Customization();
+        var combo = Menu.Ability("Combo Attack", "Combo - Double Strike", 1, 1);
+        Stage.Frames(1);
+
+        Assert.True(combo.buttons[1].activeSelf);
+        Assert.False(combo.buttons[2].activeSelf);
+    }
+
+    static (TransformationUpgrade form, TransformationUpgrade child) Tree()
+    {
+        Menu.Start();
+        Menu.SetPP(10);
+        Menu.Customization();
+        var child = Menu.Form("2 - Ultra", 2, 2);
+        var form = Menu.Form("1 - Super", 1, 3, child);
+        Stage.Frames(1);
+        return (form, child);
+    }
+
+    [Fact]
+    public void TransformationsUnlockByLevelAndEquipDownTheTreeIntoTheBranchPool()
+    {
+        var (form, child) = Tree();
+        Assert.True(form.panelLocked.activeSelf);
+        form.UpenHint(Menu.Hint);
+        Stage.Frames(1);
+        Assert.Contains("Reach level 2", Stage.Texts());
+
+        DataManager.SetStat(DataManager.level, 2);
+        Stage.Frames(1);
+        Assert.False(form.panelLocked.activeSelf);
+        Assert.False(child.panelUpgrade.activeSelf);
+        Assert.Contains("Super", Stage.Texts());
+        form.Equip();
+        Stage.Frames(2);
+        Assert.True(child.panelUpgrade.activeSelf);
+        child.Equip();
+        Stage.Frames(2);
+
+        Assert.Equal(5f, Menu.PP);
+        Assert.Equal("1 - Super", DataManager.GetEquip(DataManager.transformationLevel1));
+        Assert.Equal("2 - Ultra", DataManager.GetEquip(DataManager.transformationLevel2));
+        Assert.Equal(5f, DataManager.GetStat(DataManager.transformationLevel1 + "Branch Pool"));
+        Assert.True(form.buttonUnequip.activeSelf);
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void UnequippingATransformationRefundsItsBranchAndUnequipsItsChild()
+    {
+        var (form, child) = Tree();
+        DataManager.SetStat(DataManager.level, 2);
+        form.Equip();
+        Stage.Frames(2);
+        child.Equip();
+        Stage.Frames(2);
+
+        form.Unequip();
+        Stage.Frames(2);
+
+        Assert.Equal(10f, Menu.PP);
+        Assert.Equal("", DataManager.GetEquip(DataManager.transformationLevel1));
+        Assert.Equal("", DataManager.GetEquip(DataManager.transformationLevel2));
+        Assert.False(child.panelUpgrade.activeSelf);
+    }
+
+    [Fact]
+    public void ResetStatsRefundsThePoolKeepingTheLevelAndUnlockAllMaxesProgress()
+    {
+        Menu.Start();
+        DataManager.SetStat(DataManager.level, 7);
+        DataManager.SetStat(DataManager.expToLevelUp, 76);
+        DataManager.SetStat(DataManager.powerPointsPool, 12);
+        DataManager.SetStat(DataManager.powerPoints, 2);
+        DataManager.SetStat(DataManager.luckUpgrade, 3);
+        DataManager.Equip(DataManager.rushAttack, "Rush - Dash Punch");
+        DataManager.Equip(DataManager.transformationLevel1, "1 - Super");
+
+        DataManager.ResetStats();
+
+        Assert.Equal(12f, Menu.PP);
+        Assert.Equal(7f, DataManager.GetStat(DataManager.level));
+        Assert.Equal(76f, DataManager.GetStat(DataManager.expToLevelUp));
+        Assert.Equal(0f, DataManager.GetStat(DataManager.luckUpgrade));
+        Assert.Equal("", DataManager.GetEquip(DataManager.rushAttack));
+        Assert.Equal("", DataManager.GetEquip(DataManager.transformationLevel1));
+        Assert.Equal("Combo - Double Strike", DataManager.GetEquip(DataManager.comboAttack));
+
+        DataManager.UnlockAll();
+        Assert.Equal(DataManager.challengeMaxNumber, DataManager.GetChallengeProgress());
+        Assert.Equal(DataManager.maxGameEnergy, DataManager.GetGameEnergy());
+        Assert.Equal(DataManager.powerPointsCap, Menu.PP);
+        Assert.Equal(DataManager.powerPointsCap, DataManager.GetStat(DataManager.powerPointsPool));
+    }
+}
