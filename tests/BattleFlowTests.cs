@@ -1,0 +1,202 @@
+using System.Linq;
+using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
+using Xunit;
+using static BattleStage;
+
+/// <summary>The stage's flow, the enemies' part in it, drops, popups, effects and sounds.</summary>
+public class BattleFlowTests
+{
+    [Fact]
+    public void StageShowsTheMovesListSendsTheWavesInTurnAndCompletesTheChallenge()
+    {
+        Stage.Fresh();
+        DataManager.InitPlayerCharacterStats();
+        DataManager.SetChallengeProgress(2);
+        StageController stage = Open("Challenge-2", movesListSeen: false);
+
+        GameObject movesList = Spawned("UI-MovesList");
+        Assert.NotNull(movesList);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("Rice(Clone)", Player.name);
+        Assert.NotNull(stage.UI_PlayerInputInstance.GetComponent<UIPlayerControls>());
+        Assert.Contains("Wave 1", Stage.Texts());
+        Assert.Equal(2, stage.enemyCount);
+
+        stage.ResumeGame(movesList);
+        Stage.Frames();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(Spawned("UI-MovesList"));
+
+        Enemy("Sand Thug").characterStats.curHealth = 0;
+        Enemy("Rock Hauler").characterStats.curHealth = 0;
+        Stage.Frames(3);
+        Assert.Contains("Wave 2", Stage.Texts());
+        Assert.Equal(1, stage.enemyCount);
+
+        // Beaten again after the transformation it makes at low health.
+        CharacterActions keeper = Enemy("Gate Keeper");
+        for (int i = 0; i < 300 && stage.enemyCount > 0; i++)
+        {
+            keeper.characterStats.curHealth = 0;
+            Stage.Frames();
+        }
+        Stage.Frames();
+
+        Assert.Contains("Challenge Complete", Stage.Texts());
+        Assert.Contains("Rush - Dash Punch Unlocked", Stage.Texts());
+        Assert.True(DataManager.IsChallengeComplete("Challenge-2"));
+        Assert.Equal(3, DataManager.GetChallengeProgress());
+        Assert.True(DataManager.IsItemUnlocked("Rush - Dash Punch"));
+        Assert.Equal(1, GameObject.FindWithTag("AdsController").GetComponent<AdsController>().AdTurn());
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void PlayerDeathEndsTheStageInGameOverAndStopsTheControls()
+    {
+        Stage.Fresh();
+        StageController stage = Open();
+        CharacterActions player = Player;
+
+        player.characterStats.curHealth = 0;
+        Stage.Frames(2);
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        Stage.Frames();
+
+        Assert.True(StageController.gameOver);
+        Assert.Contains("Game Over", Stage.Texts());
+        Assert.Equal(0f, player.inputX);
+        Assert.False(player.characterStats.UI_StatsHub.activeSelf);
+        Assert.Equal(1, stage.enemyCount);
+        Assert.False(DataManager.IsChallengeComplete("Challenge-1"));
+        Assert.Equal(1, GameObject.FindWithTag("AdsController").GetComponent<AdsController>().AdTurn());
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void EnemyPicksItsStateByDistanceAndOnDeathRewardsOnceAndIsRemoved()
+    {
+        Stage.Fresh();
+        DataManager.InitPlayerCharacterStats();
+        DataManager.SetStat(DataManager.luckUpgrade, 600);
+        StageController stage = Open();
+        CharacterActions player = Player, thug = Enemy();
+        var ai = thug.GetComponent<EnemyAI>();
+        Place(player, 0);
+
+        Place(thug, 8, -1);
+        Stage.Frames();
+        Assert.True(ai.idleState);
+        Place(thug, 4.5f, -1);
+        Stage.Frames();
+        Assert.True(ai.awareState);
+        Place(thug, 1.2f, -1);
+        Stage.Frames(2);
+        Assert.True(ai.battleState);
+        Assert.Same(thug.attacks.combo, thug.currentAttack);
+        Assert.True(thug.attacking);
+
+        thug.characterStats.curHealth = 0;
+        Stage.Frames();
+        Assert.True(thug.dead);
+        Assert.Equal(0, stage.enemyCount);
+        Assert.Equal(15f, player.characterStats.currentExp);
+        Assert.Single(Object.FindObjectsOfType<RewardDrop>());
+        Assert.DoesNotContain(thug.transform, player.characterTargeting.targets);
+
+        Stage.Frames(62);
+        Assert.True(thug == null);
+        Assert.Equal(0, stage.enemyCount);
+        Assert.Equal(15f, DataManager.GetStat(DataManager.currentExp));
+        Assert.Single(Object.FindObjectsOfType<RewardDrop>());
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void TouchingADroppedPowerPointGivesOnePointAndRemovesIt()
+    {
+        Stage.Fresh();
+        DataManager.InitPlayerCharacterStats();
+        DataManager.SetStat(DataManager.luckUpgrade, 600);
+        Open();
+        CharacterActions player = Player;
+
+        Enemy().characterStats.curHealth = 0;
+        Stage.Frames();
+        RewardDrop drop = Object.FindObjectsOfType<RewardDrop>().Single();
+        Place(player, drop.transform.position.x);
+        Stage.Frames();
+
+        Assert.True(drop == null);
+        Assert.Equal(1f, player.characterStats.powerPoints);
+        Assert.Equal(1f, DataManager.GetStat(DataManager.powerPoints));
+        Assert.Equal(1f, DataManager.GetStat(DataManager.powerPointsPool));
+        Assert.Contains("+1 PP", Stage.Texts());
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void EnemyTransformsAtAThirdOfItsHealthWithTheCameraOnIt()
+    {
+        Stage.Fresh();
+        Open("Challenge-2");
+        Enemy("Sand Thug").characterStats.curHealth = 0;
+        Enemy("Rock Hauler").characterStats.curHealth = 0;
+        Stage.Frames(3);
+        CharacterActions player = Player, keeper = Enemy("Gate Keeper");
+        var ai = keeper.GetComponent<EnemyAI>();
+        Assert.Equal(1, ai.numberOfTransformationStages);
+
+        keeper.characterStats.curHealth = 1;
+        Stage.Frames(3);
+        CrossPlatformInputManager.SetAxis("Horizontal", 1);
+        Stage.Frames();
+        Assert.True(StageController.triggerEvent);
+        Assert.Same(keeper.transform, CameraController.eventTarget);
+        Assert.True(keeper.poweringUp);
+        Assert.Equal(0f, player.inputX);
+
+        CrossPlatformInputManager.SetAxis("Horizontal", 0);
+        Stage.Frames(100);
+        Assert.Equal(1, keeper.transformationLevel);
+        Assert.Equal("Raging Gate Keeper", keeper.transformationName);
+        Assert.Equal(13, keeper.characterStats.health);
+        Assert.Equal(keeper.characterStats.health, keeper.characterStats.curHealth);
+        Assert.Equal(75f, keeper.characterStats.curEnergy);
+        Assert.Equal(0, ai.numberOfTransformationStages);
+        Assert.False(StageController.triggerEvent);
+        Assert.Null(CameraController.eventTarget);
+
+        keeper.characterStats.curHealth = 0;
+        Stage.Frames();
+        Assert.True(keeper.dead);
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void HitsAndPopupsSpawnTextsEffectsAndSoundsThatRemoveThemselves()
+    {
+        Stage.Fresh();
+        Open();
+        CharacterActions player = Player, thug = Enemy();
+        Place(player, 0);
+        Place(thug, 1.2f, -1);
+        Tap("Attack");
+
+        Event(player, "AttackHit", 1f);
+        Assert.Equal("1", Spawned("UI-FloatText").GetComponent<BattleText>().popUp.text);
+        Assert.NotNull(Spawned("Particle-Hit"));
+        Assert.NotNull(Spawned("Sfx-punchHit"));
+        Stage.Frames();
+        Assert.Null(Spawned("Sfx-punchHit"));
+
+        Stage.Frames(30);
+        Assert.Null(Spawned("Particle-Hit"));
+        Assert.Null(Spawned("UI-FloatText"));
+        Assert.Contains("Wave 1", Stage.Texts());
+        Stage.Frames(30);
+        Assert.DoesNotContain("Wave 1", Stage.Texts());
+        Assert.Null(Engine.lastException);
+    }
+}
