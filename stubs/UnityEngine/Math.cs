@@ -1,5 +1,6 @@
 // Stand-in for Unity's math and time types: Vector2, Vector3, Quaternion, Color, Color32, Mathf,
-// Random (seedable) and Time. Plain own implementations of the members the game uses.
+// Random and Time. Plain own implementations of the members the game uses. Random starts from a
+// fixed seed, so that the same inputs play the same game; tests seed it anew.
 using System;
 
 namespace UnityEngine
@@ -132,7 +133,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
+        static System.Random random = new System.Random(1);
         public static void InitState(int seed) => random = new System.Random(seed);
         /// <summary>Whole numbers from min up to but not including max.</summary>
         public static int Range(int min, int max) => max > min ? random.Next(min, max) : min;
