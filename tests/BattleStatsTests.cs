@@ -65,7 +65,7 @@ public class BattleStatsTests
     }
 
     [Fact]
-    public void LevelUpGainsPointsOnlyUpToThePoolCap()
+    public void LevelUpGainsPointsOnlyUpToThePoolCapAndStopsAtTheLevelCap()
     {
         Stage.Fresh();
         DataManager.InitPlayerCharacterStats();
@@ -83,6 +83,11 @@ public class BattleStatsTests
         Assert.Equal(3, stats.level);
         Assert.Equal(4f, DataManager.GetStat(DataManager.powerPoints));
         Assert.Equal(DataManager.powerPointsCap, DataManager.GetStat(DataManager.powerPointsPool));
+
+        DataManager.SetStat(DataManager.level, DataManager.levelCap);
+        stats.AddExp(1000);
+        Assert.Equal(3, stats.level);
+        Assert.Equal(DataManager.levelCap, DataManager.GetStat(DataManager.level));
         Assert.Null(Engine.lastException);
     }
 
