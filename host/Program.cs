@@ -155,13 +155,16 @@ static class Program
                     form.SendMessage("AttackHit", 1f);
                     form.SendMessage("TriggerStun", clip.step);
                 }
-                if (At(0.3f)) { animator.Play(clip.step == 3 ? name + "_final" : name + "_" + clip.step + "_end"); clip.ended = true; }
             }
             else
             {
                 if (At(0.1f)) form.SendMessage("InitBlastType");
                 if (At(0.3f)) form.SendMessage("ReleaseBlast");
-                if (At(0.5f)) { animator.Play(clip.step == 3 ? name + "_final" : name + "_" + clip.step + "_end"); clip.ended = true; }
+            }
+            if (name != "Transform" && At(actions.attacking ? 0.3f : 0.5f))
+            {
+                animator.Play(clip.step == 3 ? name + "_final" : name + "_" + clip.step + "_end");
+                clip.ended = true;
             }
         }
     }
