@@ -21,8 +21,13 @@ static class Program
 
     class Clip { public string name; public int step = 1; public float time; public bool ended; }
 
-    static int Main()
+    /// <summary>
+    /// The saved values (PlayerPrefs) are read from the file given as the first argument, or from
+    /// saved.json in the game's data folder, and written back at quit or at the end of the input.
+    /// </summary>
+    static int Main(string[] args)
     {
+        PlayerPrefs.Load(args.Length > 0 ? args[0] : Path.Combine(Application.persistentDataPath, "saved.json"));
         SceneManager.sceneLoaded += (scene, mode) => BuildScene(scene.name);
         SceneManager.LoadScene("MainMenu");
         Run(1);
@@ -33,11 +38,12 @@ static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
             Console.WriteLine("> " + line.Trim());
-            if (words[0] == "quit") return 0;
+            if (words[0] == "quit") break;
             int frames = Command(words);
             if (frames < 1) Console.WriteLine(Help);
             else Run(frames);
         }
+        PlayerPrefs.Save();
         return 0;
     }
 
