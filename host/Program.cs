@@ -1,11 +1,17 @@
 // The start: a console host that does the engine's part for a play session on the stand-ins.
-// Scenes are not files, so on each scene load it builds the few root objects that scene holds;
-// it reads typed commands as the touch screen, runs frames, sends the events of the animation
-// clips the characters play, and prints the texts the screen shows. The game's logic is in src/.
+// On each scene load it builds that scene's objects (Scenes.cs); it reads typed commands as the
+// touch screen, runs frames, sends the events of the animation clips the characters play, and
+// prints the texts that changed on screen and what the outside services received. The game's
+// logic is in src/.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using GooglePlayGames;
+using Heyzap;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,10 +19,11 @@ using UnityStandardAssets.CrossPlatformInput;
 
 static class Program
 {
-    const string Help = "commands: character <name> | video energy|exp|drop | open <Challenge-N or Challenge-N-M> | start | close (the moves list)"
-        + " | move <x> <y> | press <Attack|Blast|Block|Energy> | release <button> | wait <frames> | menu | quit";
+    const string Help = "commands: tap <object> <method or field> [argument] | screen | move <x> <y> | press <Attack|Blast|Block|Energy>"
+        + " | release <button> | wait <frames> | quit   (a name with spaces goes in quotes)";
     static readonly string[] Buttons = { "Attack", "Blast", "Block", "Energy" };
-    static readonly HashSet<Text> seen = new HashSet<Text>();
+    static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+    static List<string> received = new List<string>();
     static readonly Dictionary<CharacterActions, Clip> clips = new Dictionary<CharacterActions, Clip>();
 
     class Clip { public string name; public int step = 1; public float time; public bool ended; }
@@ -28,49 +35,42 @@ static class Program
     static int Main(string[] args)
     {
         PlayerPrefs.Load(args.Length > 0 ? args[0] : Path.Combine(Application.persistentDataPath, "saved.json"));
-        SceneManager.sceneLoaded += (scene, mode) => BuildScene(scene.name);
+        SceneManager.sceneLoaded += (scene, mode) => Scenes.Build(scene.name);
         SceneManager.LoadScene("MainMenu");
         Run(1);
         Console.WriteLine(Help);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (words.Length == 0) continue;
             Console.WriteLine("> " + line.Trim());
             if (words[0] == "quit") break;
-            int frames = Command(words);
-            if (frames < 1) Console.WriteLine(Help);
+            int frames;
+            try { frames = Command(words); }
+            catch (TargetInvocationException e)
+            {
+                Console.WriteLine("  error: " + e.InnerException.Message);
+                frames = 1;
+            }
+            if (frames < 0) Console.WriteLine(Help);
             else Run(frames);
         }
         PlayerPrefs.Save();
         return 0;
     }
 
-    /// <summary>Does what a tap does; returns the frames to run after it, or 0 for an unknown command.</summary>
+    /// <summary>Does what a touch does; returns the frames to run after it, or -1 for an unknown command.</summary>
     static int Command(string[] words)
     {
         string arg = words.Length > 1 ? words[1] : "";
         switch (words[0])
         {
-            case "character" when arg != "":
-                Find<CharacterSelection>().SetCharacter(arg);
+            case "tap" when words.Length > 2 && Tap(words[1], words[2], words.Length > 3 ? words[3] : null):
                 return 1;
-            case "video" when new[] { "energy", "exp", "drop" }.Contains(arg):
-                var videos = Find<RewardVideoController>();
-                if (arg == "energy") videos.EnergyRewardVideo();
-                else if (arg == "exp") videos.ExpBonusRewardVideo();
-                else videos.DropBonusRewardVideo();
-                return 1;
-            case "open" when GameObject.Find(arg)?.GetComponent<ChallengeSelect>() != null:
-                GameObject.Find(arg).GetComponent<ChallengeSelect>().OpenInfoWindow();
-                return 1;
-            case "start" when Find<UIChallengeInfoPanel>() != null:
-                Find<UIChallengeInfoPanel>().StartChallenge();
-                return 1;
-            case "close" when GameObject.Find("UI-MovesList(Clone)") != null:
-                Find<StageController>().ResumeGame(GameObject.Find("UI-MovesList(Clone)"));
-                return 1;
+            case "screen":
+                foreach (Text text in OnScreen()) Print(text, text.text);
+                return 0;
             case "move" when words.Length == 3 && float.TryParse(words[1], out float x) && float.TryParse(words[2], out float y):
                 CrossPlatformInputManager.SetAxis("Horizontal", x);
                 CrossPlatformInputManager.SetAxis("Vertical", y);
@@ -83,32 +83,89 @@ static class Program
                 return 1;
             case "wait" when int.TryParse(arg, out int frames) && frames > 0:
                 return frames;
-            case "menu":
-                new UIController().LoadLevel("MainMenu");
-                return 1;
         }
-        return 0;
+        return -1;
     }
 
-    /// <summary>Runs frames, then prints the popups that came and went and the texts on screen now.</summary>
+    /// <summary>
+    /// What a button's On Click does: calls the public method on the component of the named active
+    /// object that has it, the argument taken as its parameter type. Where the name is a field or a
+    /// property, it is set instead, as dragging a slider or a scroll list does.
+    /// </summary>
+    static bool Tap(string objectName, string member, string argument)
+    {
+        foreach (Component component in UnityEngine.Object.FindObjectsOfType<Component>().Where(c => c.name == objectName))
+        {
+            Type type = component.GetType();
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == member && m.GetParameters().Length <= 1);
+            FieldInfo field = type.GetField(member);
+            PropertyInfo property = type.GetProperty(member);
+            if (method != null) method.Invoke(component, method.GetParameters().Select(p => Argument(argument, p.ParameterType)).ToArray());
+            else if (field != null) field.SetValue(component, Argument(argument, field.FieldType));
+            else if (property != null && property.CanWrite) property.SetValue(component, Argument(argument, property.PropertyType));
+            else continue;
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>A number or a text as is; an object is one of the scene's by name, else a resource by path.</summary>
+    static object Argument(string text, Type type)
+    {
+        if (text == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+        if (type == typeof(string)) return text;
+        if (type.IsPrimitive) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        GameObject go = Scenes.objects.TryGetValue(text, out GameObject built) && built ? built : GameObject.Find(text);
+        if (!go) go = Resources.Load(text) as GameObject;
+        return type == typeof(GameObject) || !go ? go : go.GetComponent(type);
+    }
+
+    /// <summary>
+    /// Runs frames, then prints the texts that came on screen or changed meanwhile (a popup that came
+    /// and went too) and what the outside services received.
+    /// </summary>
     static void Run(int frames)
     {
-        var passed = new List<string>();
+        var changed = new List<(Text text, string value)>();
         for (int i = 0; i < frames; i++)
         {
             PlayClips();
             Engine.RunFrame();
-            foreach (var text in OnScreen().Where(t => seen.Add(t))) passed.Add(text.text);
+            var onScreen = OnScreen().ToList();
+            foreach (Text gone in shown.Keys.Except(onScreen).ToList()) shown.Remove(gone);
+            foreach (Text text in onScreen.Where(t => !shown.TryGetValue(t, out string was) || was != t.text))
+            {
+                shown[text] = text.text;
+                changed.RemoveAll(c => ReferenceEquals(c.text, text));
+                changed.Add((text, text.text));
+            }
         }
-        var screen = OnScreen().Select(t => t.text).ToList();
-        passed.RemoveAll(screen.Contains);
-        if (passed.Count > 0) Console.WriteLine("  seen: " + string.Join(" | ", passed));
-        Console.WriteLine("  screen: " + string.Join(" | ", screen));
+        foreach (var (text, value) in changed) Print(text, value);
+
+        List<string> now = Received(), before = received.ToList();
+        foreach (string line in now.Where(l => !before.Remove(l))) Console.WriteLine("  " + line);
+        received = now;
     }
+
+    static void Print(Text text, string value) => Console.WriteLine("  " + text.name + ": " + value.Replace("\n", " "));
 
     static IEnumerable<Text> OnScreen() => UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != "");
 
-    static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+    /// <summary>What the outside services have received so far, a line each, as their stand-ins keep it.</summary>
+    static List<string> Received()
+    {
+        PlayGamesPlatform platform = PlayGamesPlatform.Instance;
+        var lines = MisavikAdsMediation.shown.Select(ad => "Ads: " + ad).ToList();
+        if (platform.user.authenticated) lines.Add("Play Games: signed in");
+        lines.AddRange(platform.scores.Select(s => "Play Games: score " + s.Value + " on " + s.Key));
+        lines.AddRange(platform.achievements.Select(a => "Play Games: achievement " + a.Key + " at " + a.Value + "%"));
+        lines.AddRange(platform.screensShown.Select(s => "Play Games: shows " + s));
+        if (GoogleAnalytics.instance) lines.AddRange(GoogleAnalytics.instance.screensLogged.Select(s => "Analytics: " + s));
+        lines.AddRange(AndroidJavaObject.calls.Where(c => c.Contains("EXTRA_TEXT") || c.Contains("startActivity")).Select(c => "Android: " + c));
+        AudioSource music = GameObject.FindWithTag("GameMusic")?.GetComponent<AudioSource>();
+        if (music != null && music.isPlaying) lines.Add("GameMusic: plays " + music.clip.name + ", volume " + music.volume);
+        return lines;
+    }
 
     /// <summary>
     /// Animation clips are art; this sends their events. A rush steps in first; an attack step hits
@@ -174,82 +231,4 @@ static class Program
             }
         }
     }
-
-    /// <summary>The root objects each scene holds: the menu with its kept objects, or a battle stage.</summary>
-    static void BuildScene(string sceneName)
-    {
-        if (sceneName != "MainMenu")
-        {
-            Make<StageController>("GameController", "GameController");
-            Make<Camera>("Main Camera", "MainCamera").gameObject.AddComponent<CameraController>();
-            new GameObject("Audio Listener") { tag = "AudioListner" };
-            return;
-        }
-
-        if (GameObject.FindWithTag("GameMusic") == null)
-        {
-            Make<GameMusicController>("GameMusic", "GameMusic", music =>
-            {
-                music.gameObject.AddComponent<AudioSource>();
-                music.mainMenu = new AudioClip { name = "Menu Theme" };
-                music.battleMusic = new[] { new AudioClip { name = "Battle Theme 1" }, new AudioClip { name = "Battle Theme 2" } };
-            });
-            Make<AdsController>("AdsController", "AdsController");
-            Make<GoogleAnalytics>("Analytics", "Untagged", analytics =>
-            {
-                analytics.gameObject.AddComponent<AnalyticsScreenTracker>();
-                analytics.gameObject.AddComponent<TotalGameTime>();
-                analytics.gameObject.AddComponent<DontDestroyOnLoad>();
-            });
-        }
-        Make<UIController>("UIController");
-        Make<CharacterSelection>("CharacterSelection", "Untagged", selection =>
-        {
-            selection.selectedCharacterStatusTest = Part<Text>("Selected Character");
-            selection.characterAvatars = new GameObject[0];
-            selection.characterButtons = new Image[0];
-        });
-        Make<RewardVideoController>("RewardVideos", "Untagged", videos =>
-        {
-            videos.buttonRewardEnergy = Part<Image>("Energy Video");
-            videos.textRewardEnergy = Part<Text>("Energy Video Text");
-            videos.buttonRewardExp = Part<Image>("Exp Video");
-            videos.textRewardExp = Part<Text>("Exp Video Text");
-            videos.buttonRewardDrop = Part<Image>("Drop Video");
-            videos.textRewardDrop = Part<Text>("Drop Video Text");
-            videos.noInternetConnection = Part<Text>("No Internet");
-        });
-
-        // One button a challenge, named as its resource; side challenges hang under their main one.
-        var challenges = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources", "Challenges"), "*.json")
-            .Select(Path.GetFileNameWithoutExtension).OrderBy(n => n.Length).ThenBy(n => n);
-        foreach (string challenge in challenges)
-        {
-            string[] numbers = challenge.Split('-');
-            Make<ChallengeSelect>(challenge, "Untagged", select =>
-            {
-                select.challengeIndex = int.Parse(numbers.Last());
-                select.isMainChallenge = numbers.Length == 2;
-                if (!select.isMainChallenge) select.parent = GameObject.Find("Challenge-" + numbers[1]);
-                select.challangeInfoPanel = Resources.Load("UI/UI-ChallengeInfoPanel") as GameObject;
-                select.iconLocked = new GameObject(challenge + " Locked");
-                select.text_challengeNumber = Part<Text>(challenge + " Number");
-                select.button = Part<Button>(challenge + " Button");
-                select.button.gameObject.AddComponent<Outline>();
-            });
-        }
-    }
-
-    /// <summary>A scene object with the component, its fields set before it wakes, as a scene holds it.</summary>
-    static T Make<T>(string name, string tag = "Untagged", Action<T> init = null) where T : Component
-    {
-        var go = new GameObject(name) { tag = tag };
-        go.SetActive(false);
-        T component = go.AddComponent<T>();
-        init?.Invoke(component);
-        go.SetActive(true);
-        return component;
-    }
-
-    static T Part<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 }

@@ -1,6 +1,8 @@
 // Stand-in for the ad mediation plug-in (Heyzap / MisavikAdsMediation). No ad network is reached:
 // an ad is loaded at once when asked for and plays through when shown. A rewarded video ends
-// watched unless a test sets watchRewardedVideos to false.
+// watched unless a test sets watchRewardedVideos to false. What the game was sent is kept in `shown`.
+using System.Collections.Generic;
+
 namespace Heyzap
 {
     public delegate void AdListener(string adState, string adTag);
@@ -9,6 +11,7 @@ namespace Heyzap
     {
         public static bool started, interstitialLoaded, rewardedVideoLoaded;
         public static bool watchRewardedVideos = true;
+        public static readonly List<string> shown = new List<string>();
 
         public static void MisavikMediationStart() => started = true;
 
@@ -18,7 +21,7 @@ namespace Heyzap
         {
             if (!interstitialLoaded) return;
             interstitialLoaded = false;
-            listener("show", "interstitial");
+            Send(listener, "show", "interstitial");
         }
 
         public static void MisavikMediationRequestRewardedVideo() => rewardedVideoLoaded = true;
@@ -27,8 +30,14 @@ namespace Heyzap
         {
             if (!rewardedVideoLoaded) return;
             rewardedVideoLoaded = false;
-            listener("show", "rewarded");
-            listener(watchRewardedVideos ? "incentivized_result_complete" : "incentivized_result_incomplete", "rewarded");
+            Send(listener, "show", "rewarded");
+            Send(listener, watchRewardedVideos ? "incentivized_result_complete" : "incentivized_result_incomplete", "rewarded");
+        }
+
+        static void Send(AdListener listener, string adState, string adTag)
+        {
+            shown.Add(adTag + " " + adState);
+            listener(adState, adTag);
         }
     }
 }
