@@ -45,14 +45,15 @@ public static class Scenes
 
     static void MainMenu()
     {
-        if (GameObject.FindWithTag("GameMusic") == null)
+        // The scene's music player destroys itself when the one kept from an earlier load is there.
+        Make<GameMusicController>("GameMusic", music =>
         {
-            Make<GameMusicController>("GameMusic", music =>
-            {
-                music.gameObject.AddComponent<AudioSource>();
-                music.mainMenu = new AudioClip { name = "Menu Theme" };
-                music.battleMusic = new[] { new AudioClip { name = "Battle Theme 1" }, new AudioClip { name = "Battle Theme 2" } };
-            }, tag: "GameMusic");
+            music.gameObject.AddComponent<AudioSource>();
+            music.mainMenu = new AudioClip { name = "Menu Theme" };
+            music.battleMusic = new[] { new AudioClip { name = "Battle Theme 1" }, new AudioClip { name = "Battle Theme 2" } };
+        }, tag: "GameMusic");
+        if (GameObject.FindWithTag("AdsController") == null)
+        {
             Make<AdsController>("AdsController", tag: "AdsController");
             Make<GoogleAnalytics>("Analytics", analytics =>
             {

@@ -143,8 +143,7 @@ public class BattleCombatTests
         Stage.Fresh();
         DataManager.InitPlayerCharacterStats();
         DataManager.SetStat(DataManager.level, 50);
-        DataManager.SetStat(DataManager.luckUpgrade, 800);
-        Open();
+        Open(setup: () => DataManager.SetStat(DataManager.luckUpgrade, 800));
         CharacterActions player = Player, thug = Enemy();
         Place(player, 0);
         Place(thug, 1.2f, -1);

@@ -79,8 +79,7 @@ public class BattleFlowTests
     {
         Stage.Fresh();
         DataManager.InitPlayerCharacterStats();
-        DataManager.SetStat(DataManager.luckUpgrade, 600);
-        StageController stage = Open();
+        StageController stage = Open(setup: () => DataManager.SetStat(DataManager.luckUpgrade, 600));
         CharacterActions player = Player, thug = Enemy();
         var ai = thug.GetComponent<EnemyAI>();
         Place(player, 0);
@@ -118,8 +117,7 @@ public class BattleFlowTests
     {
         Stage.Fresh();
         DataManager.InitPlayerCharacterStats();
-        DataManager.SetStat(DataManager.luckUpgrade, 600);
-        Open();
+        Open(setup: () => DataManager.SetStat(DataManager.luckUpgrade, 600));
         CharacterActions player = Player;
 
         Enemy().characterStats.curHealth = 0;

@@ -6,13 +6,16 @@ using UnityStandardAssets.CrossPlatformInput;
 public static class BattleStage
 {
     /// <summary>
-    /// The menu scene's start (its UIController) and its unloading, the challenge stored as
-    /// ChallengeSelect.OpenInfoWindow stores it, then the stage scene's objects and its first two
-    /// frames (the first wave comes in the first, its enemies start in the second).
+    /// The menu scene and its first frame (a new player's start; its kept objects stay), then what
+    /// <paramref name="setup"/> sets as if earned before, the challenge stored as
+    /// ChallengeSelect.OpenInfoWindow stores it, then its stage scene and its first two frames (the
+    /// first wave comes in the first, its enemies start in the second).
     /// </summary>
-    public static StageController Open(string challenge = "Challenge-1", bool movesListSeen = true)
+    public static StageController Open(string challenge = "Challenge-1", bool movesListSeen = true, System.Action setup = null)
     {
-        Object.DestroyImmediate(Stage.Make<UIController>().gameObject);
+        Stage.Load("MainMenu");
+        Stage.Frames(1);
+        setup?.Invoke();
         if (movesListSeen) DataManager.UnlockItem("Init Moves List");
         string[] index = challenge.Split('-');
         DataManager.SetChallengeIndex(int.Parse(index[1]));
@@ -20,14 +23,9 @@ public static class BattleStage
         DataManager.SetChallengeType(index.Length == 2);
         DataManager.SetCurrentChallengeLevel(challenge);
 
-        var stage = new GameObject("GameController") { tag = "GameController" }.AddComponent<StageController>();
-        var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-        camera.AddComponent<Camera>();
-        camera.AddComponent<CameraController>();
-        new GameObject("Audio Listner") { tag = "AudioListner" };
-        new GameObject("AdsController") { tag = "AdsController" }.AddComponent<AdsController>();
+        Stage.Load((Resources.Load("Challenges/" + challenge) as GameObject).GetComponent<Challenge>().sceneName);
         Stage.Frames(2);
-        return stage;
+        return GameObject.FindWithTag("GameController").GetComponent<StageController>();
     }
 
     public static CharacterActions Player => GameObject.FindWithTag("Player").GetComponent<CharacterActions>();

@@ -13,9 +13,11 @@ public class BattleStatsTests
         Stage.Fresh();
         DataManager.InitPlayerCharacterStats();
         DataManager.SetStat(DataManager.level, 50);
-        DataManager.SetStat(DataManager.basePowerLevelUpgrade, 30);
-        DataManager.SetStat(DataManager.fullPowerLevelUpgrade, 50);
-        Open();
+        Open(setup: () =>
+        {
+            DataManager.SetStat(DataManager.basePowerLevelUpgrade, 30);
+            DataManager.SetStat(DataManager.fullPowerLevelUpgrade, 50);
+        });
         CharacterStats stats = Player.characterStats;
 
         Assert.Equal(5000, stats.basePowerLevel);

@@ -7,8 +7,7 @@ public class FirstRunTests
     [Fact]
     public void MenuStartSetsUpANewPlayerAndKeepsSavedProgressOnTheNextRun()
     {
-        Stage.Fresh();
-        Stage.Make<UIController>();
+        Menu.Start();
 
         Assert.Equal(1, DataManager.GetChallengeProgress());
         Assert.Equal("Rice", DataManager.GetCharacter());
@@ -23,7 +22,7 @@ public class FirstRunTests
         DataManager.SetChallengeProgress(4);
         DataManager.SetStat(DataManager.level, 7);
         PlayerPrefs.SetFloat("Music Volume", 0.3f);
-        Stage.Make<UIController>();
+        Stage.Load("MainMenu");
 
         Assert.Equal(4, DataManager.GetChallengeProgress());
         Assert.Equal(7f, DataManager.GetStat(DataManager.level));

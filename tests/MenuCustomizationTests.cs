@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class MenuCustomizationTests
@@ -10,29 +9,29 @@ public class MenuCustomizationTests
     {
         Menu.Start();
         Menu.SetPP(10);
-        DataManager.SetStat(DataManager.level, 3);
-        StatUpgrade power = null, luck = null;
-        Menu.Customization(c => { power = Menu.Stat(c, "Base Power Level", 2, 2); luck = Menu.Stat(c, "Luck", 2, 5); });
-        Stage.Frames(1);
+        Menu.Tab("StatUpgrades");
+        StatUpgrade power = Stage.Get<StatUpgrade>("Base Power Level"), luck = Stage.Get<StatUpgrade>("Luck");
 
         Assert.True(power.unlocked.activeSelf);
         Assert.True(luck.locked.activeSelf);
         Assert.False(luck.unlocked.activeSelf);
         for (int i = 0; i < 3; i++) { power.AddLevel(); Stage.Frames(1); }
         power.RemoveLevel();
-        Assert.Equal(6f, Menu.PP);
+        Assert.Equal(8f, Menu.PP);
         Assert.Equal(2f, DataManager.GetStat("Base Power Level1"));
-        Assert.Equal(new[] { Color.white, Color.white, Color.black, Color.black, Color.black }, power.levelIcons.Select(i => i.color));
+        Assert.Equal(new[] { power.activeStar, power.activeStar, power.unactiveStar, power.unactiveStar, power.unactiveStar }, power.levelIcons.Select(i => i.color));
 
-        SceneManager.LoadScene("Customization");
-        var ui = Menu.Customization(c => Menu.Stat(c, "Base Power Level", 2, 2));
+        DataManager.SetStat(DataManager.level, 3);
+        Stage.Load("MainMenu");
         Stage.Frames(1);
+        var ui = Stage.Get<UICharacterCustomization>("CustomizationController");
 
         Assert.Equal(2f, DataManager.GetStat(DataManager.basePowerLevelUpgrade));
         Assert.Equal("48", ui.textBasePowerLevelStatus.text); // level 3 x 10 x (1 + 2 x 0.3)
         Assert.Equal("90", ui.textFullPowerLevelStatus.text);
         Assert.Equal("7", ui.textHealthStatus.text);
-        Assert.Equal("6/10", ui.textPowerPointsStatus.text);
+        Assert.Equal("8/10", ui.textPowerPointsStatus.text);
+        Assert.True(DataManager.IsItemUnlocked("Luck1"));
         Assert.Null(Engine.lastException);
     }
 
@@ -40,25 +39,23 @@ public class MenuCustomizationTests
     public void AStatNeedsEnoughPPAndNeverPassesLevelFive()
     {
         Menu.Start();
-        Menu.SetPP(1);
-        StatUpgrade speed = null;
-        Menu.Customization(c => speed = Menu.Stat(c, "Speed", 2, 1));
-        Stage.Frames(1);
+        Menu.Tab("StatUpgrades");
+        var full = Stage.Get<StatUpgrade>("Full Power Level");
 
-        speed.AddLevel();
+        full.AddLevel();
         Stage.Frames(1);
-        Assert.Equal(0f, DataManager.GetStat("Speed1"));
-        Assert.Equal(1f, Menu.PP);
-        Assert.True(speed.notEnoughPP.activeSelf);
-        Assert.False(speed.ButtonAdd.gameObject.activeSelf);
+        Assert.Equal(0f, DataManager.GetStat("Full Power Level1"));
+        Assert.Equal(0f, Menu.PP);
+        Assert.True(full.notEnoughPP.activeSelf);
+        Assert.False(full.ButtonAdd.gameObject.activeSelf);
 
         Menu.SetPP(20);
-        for (int i = 0; i < 6; i++) { Stage.Frames(1); speed.AddLevel(); }
+        for (int i = 0; i < 6; i++) { Stage.Frames(1); full.AddLevel(); }
         Stage.Frames(1);
-        Assert.Equal(5f, DataManager.GetStat("Speed1"));
-        Assert.Equal(10f, Menu.PP);
-        Assert.False(speed.ButtonAdd.gameObject.activeSelf);
-        Assert.True(speed.ButtonRemove.gameObject.activeSelf);
+        Assert.Equal(5f, DataManager.GetStat("Full Power Level1"));
+        Assert.Equal(15f, Menu.PP);
+        Assert.False(full.ButtonAdd.gameObject.activeSelf);
+        Assert.True(full.ButtonRemove.gameObject.activeSelf);
     }
 
     [Fact]
@@ -68,9 +65,9 @@ public class MenuCustomizationTests
         Menu.SetPP(4);
         DataManager.SetStat(DataManager.level, 4);
         DataManager.Equip(DataManager.rushAttack, "Rush - Other");
-        DataManager.SetStat("Current EquipedRush AttackAbility Value", 2);
-        Menu.Customization();
-        var rush = Menu.Ability("Rush Attack", "Rush - Dash Punch", 3, 5);
+        DataManager.SetStat("Current EquipedRush AttackAbility Value", 3);
+        Menu.Tab("Abilities");
+        var rush = Stage.Get<AbilityUpgrade>("Rush - Dash Punch");
         Stage.Frames(1);
 
         Assert.True(rush.panels[0].activeSelf);
@@ -87,14 +84,14 @@ public class MenuCustomizationTests
         Assert.Contains("Dash Punch", Stage.Texts());
         rush.Equip();
         Stage.Frames(1);
-        Assert.Equal(3f, Menu.PP);
+        Assert.Equal(5f, Menu.PP);
         Assert.Equal("Rush - Dash Punch", DataManager.GetEquip(DataManager.rushAttack));
         Assert.True(rush.buttons[1].activeSelf);
         Assert.True(rush.buttons[2].activeSelf);
 
         rush.Unequip();
         Stage.Frames(1);
-        Assert.Equal(6f, Menu.PP);
+        Assert.Equal(7f, Menu.PP);
         Assert.Equal("", DataManager.GetEquip(DataManager.rushAttack));
         Assert.True(rush.buttons[0].activeSelf);
         Assert.Null(Engine.lastException);
@@ -104,49 +101,48 @@ public class MenuCustomizationTests
     public void TheComboSlotCannotBeEmptied()
     {
         Menu.Start();
-        Menu.Customization();
-        var combo = Menu.Ability("Combo Attack", "Combo - Double Strike", 1, 1);
+        Menu.Tab("Abilities");
+        var combo = Stage.Get<AbilityUpgrade>("Combo - Double Strike");
         Stage.Frames(1);
 
         Assert.True(combo.buttons[1].activeSelf);
         Assert.False(combo.buttons[2].activeSelf);
     }
 
+    /// <summary>Rice's forms: "1 - Ember Form" (level 3, 3 PP), the parent of "2 - Blaze Form" (level 5, 3 PP).</summary>
     static (TransformationUpgrade form, TransformationUpgrade child) Tree()
     {
         Menu.Start();
         Menu.SetPP(10);
-        Menu.Customization();
-        var child = Menu.Form("2 - Ultra", 2, 2);
-        var form = Menu.Form("1 - Super", 1, 3, child);
-        Stage.Frames(1);
-        return (form, child);
+        Menu.Tab("Transformations");
+        return (Stage.Get<TransformationUpgrade>("1 - Ember Form"), Stage.Get<TransformationUpgrade>("2 - Blaze Form"));
     }
 
     [Fact]
     public void TransformationsUnlockByLevelAndEquipDownTheTreeIntoTheBranchPool()
     {
         var (form, child) = Tree();
+        Stage.Frames(1);
         Assert.True(form.panelLocked.activeSelf);
         form.UpenHint(Menu.Hint);
         Stage.Frames(1);
-        Assert.Contains("Reach level 2", Stage.Texts());
+        Assert.Contains("Reach level 3", Stage.Texts());
 
-        DataManager.SetStat(DataManager.level, 2);
+        DataManager.SetStat(DataManager.level, 5);
         Stage.Frames(1);
         Assert.False(form.panelLocked.activeSelf);
         Assert.False(child.panelUpgrade.activeSelf);
-        Assert.Contains("Super", Stage.Texts());
+        Assert.Contains("Ember Form", Stage.Texts());
         form.Equip();
         Stage.Frames(2);
         Assert.True(child.panelUpgrade.activeSelf);
         child.Equip();
         Stage.Frames(2);
 
-        Assert.Equal(5f, Menu.PP);
-        Assert.Equal("1 - Super", DataManager.GetEquip(DataManager.transformationLevel1));
-        Assert.Equal("2 - Ultra", DataManager.GetEquip(DataManager.transformationLevel2));
-        Assert.Equal(5f, DataManager.GetStat(DataManager.transformationLevel1 + "Branch Pool"));
+        Assert.Equal(4f, Menu.PP);
+        Assert.Equal("1 - Ember Form", DataManager.GetEquip(DataManager.transformationLevel1));
+        Assert.Equal("2 - Blaze Form", DataManager.GetEquip(DataManager.transformationLevel2));
+        Assert.Equal(6f, DataManager.GetStat(DataManager.transformationLevel1 + "Branch Pool"));
         Assert.True(form.buttonUnequip.activeSelf);
         Assert.Null(Engine.lastException);
     }
@@ -155,7 +151,8 @@ public class MenuCustomizationTests
     public void UnequippingATransformationRefundsItsBranchAndUnequipsItsChild()
     {
         var (form, child) = Tree();
-        DataManager.SetStat(DataManager.level, 2);
+        DataManager.SetStat(DataManager.level, 5);
+        Stage.Frames(1);
         form.Equip();
         Stage.Frames(2);
         child.Equip();

@@ -10,28 +10,23 @@ public class MenuSelectionTests
     public void ChoosingACharacterStoresItHighlightsItsButtonAndShowsItsAvatar()
     {
         Menu.Start();
-        var names = new[] { "Rice", "Kid" };
-        var selection = Stage.Make<CharacterSelection>(init: s =>
-        {
-            s.disabledColor = new Color32(60, 60, 60, 255);
-            for (int i = 0; i < 2; i++)
-            {
-                s.characterButtons[i].name = "Button-" + names[i];
-                s.characterAvatars[i].name = names[i];
-            }
-        }, arrayLength: 2);
+        var selection = Stage.Get<CharacterSelection>("CharacterSelection");
+        Image button = Stage.Get<Image>("Button-Rice");
+        GameObject avatar = Scenes.objects["Rice"];
         Stage.Frames(1);
-        Assert.True(selection.characterAvatars[0].activeSelf);
 
         selection.SetCharacter("Kid");
         Stage.Frames(1);
-
         Assert.Equal("Kid", DataManager.GetCharacter());
-        Assert.Equal((Color)selection.disabledColor, selection.characterButtons[0].color);
-        Assert.Equal(Color.white, selection.characterButtons[1].color);
-        Assert.False(selection.characterAvatars[0].activeSelf);
-        Assert.True(selection.characterAvatars[1].activeSelf);
+        Assert.Equal((Color)selection.disabledColor, button.color);
+        Assert.False(avatar.activeSelf);
         Assert.Contains("Kid", Stage.Texts());
+
+        selection.SetCharacter("Rice");
+        Stage.Frames(1);
+        Assert.Equal(Color.white, button.color);
+        Assert.True(avatar.activeSelf);
+        Assert.Contains("Rice", Stage.Texts());
         Assert.Null(Engine.lastException);
     }
 
@@ -39,76 +34,63 @@ public class MenuSelectionTests
     public void SagasOpenInTurnFromProgressAndTheNextSagaButtonShowsOnceTheLastChallengeIsComplete()
     {
         Menu.Start();
-        var icons = new[] { new Sprite { name = "Locked" }, new Sprite { name = "Unlocked" }, new Sprite { name = "Completed" } };
-        var first = Stage.Make<SagaSelection>("Saga-1", s => { s.parent = null; s.icons = icons; s.requiredChallengeToComplete = 2; });
-        var second = Stage.Make<SagaSelection>("Saga-2", s =>
-        {
-            s.parent = first.gameObject;
-            s.icons = icons;
-            s.requiredChallengeToComplete = 4;
-            s.sagaNameLine1 = "Second";
-            s.sagaNameLine2 = "Saga";
-        });
-        NextSagaSelect Next() => Stage.Make<NextSagaSelect>(init: n => n.lastChallenge = Menu.Challenge(2));
-        var next = Next();
+        SagaSelection first = Stage.Get<SagaSelection>("Saga-1"), second = Stage.Get<SagaSelection>("Saga-2");
         Stage.Frames(2);
 
         Assert.Equal("Unlocked", first.icon.sprite.name);
         Assert.Equal("Locked", second.icon.sprite.name);
         Assert.Equal("Locked", second.textSagaName.text);
         Assert.Equal(Color.black, second.image.color);
-        Assert.False(next.buttonNextSaga.activeSelf);
         Assert.Null(Menu.Loaded(() => second.SelectSaga(second.gameObject)));
+        Assert.Equal("ModeSelection", Menu.Loaded(() => first.SelectSaga(first.gameObject)));
+        Assert.Equal("Saga-1", DataManager.GetSaga());
+        var next = Stage.Get<NextSagaSelect>("NextSaga");
+        Stage.Frames(1);
+        Assert.False(next.buttonNextSaga.activeSelf);
 
-        DataManager.SetChallengeProgress(3);
-        DataManager.TriggerLevelComplete("Challenge-2");
-        next = Next();
+        DataManager.SetChallengeProgress(2);
+        DataManager.TriggerLevelComplete("Challenge-1");
+        Menu.ChallengeList();
+        next = Stage.Get<NextSagaSelect>("NextSaga");
+        Assert.True(next.buttonNextSaga.activeSelf);
+        next.SetSaga(next.buttonNextSaga);
+        Assert.Equal("Saga-2", DataManager.GetSaga());
+
+        Stage.Load("MainMenu");
+        first = Stage.Get<SagaSelection>("Saga-1");
+        second = Stage.Get<SagaSelection>("Saga-2");
         Stage.Frames(2);
-
         Assert.Equal("Completed", first.icon.sprite.name);
         Assert.Equal("Unlocked", second.icon.sprite.name);
         Assert.Equal("Second\nSaga", second.textSagaName.text);
-        Assert.True(next.buttonNextSaga.activeSelf);
-        next.SetSaga(second.gameObject);
-        Assert.Equal("Saga-2", DataManager.GetSaga());
-        Assert.Equal("ModeSelection", Menu.Loaded(() => first.SelectSaga(first.gameObject)));
-        Assert.Equal("Saga-1", DataManager.GetSaga());
     }
 
     [Fact]
     public void TheChallengeListLocksAboveProgressColoursCompletedOnesOpensSideOnesAndKeepsItsScroll()
     {
         Menu.Start();
-        DataManager.SetChallengeProgress(2);
-        DataManager.TriggerLevelComplete("Challenge-1");
-        var done = Menu.Challenge(1);
-        var open = Menu.Challenge(2);
-        var locked = Menu.Challenge(3);
-        var side = Menu.Challenge(1, done);
-        var closedSide = Menu.Challenge(1, open);
-        ChallengeListSavePosition List() => Stage.Make<ChallengeListSavePosition>(init: l =>
-        {
-            l.sagaName = "Saga-1";
-            l.thisScrollRect = l.gameObject.AddComponent<ScrollRect>();
-        });
-        var list = List();
-        Stage.Frames(1);
-
-        Assert.Equal(Color.blue, done.text_challengeNumber.color);
-        Assert.Equal(Color.blue, done.button.GetComponent<Outline>().effectColor);
-        Assert.Equal(Color.red, open.text_challengeNumber.color);
-        Assert.True(locked.iconLocked.activeSelf);
-        Assert.False(locked.text_challengeNumber.gameObject.activeSelf);
-        Assert.True(side.button.gameObject.activeSelf);
-        Assert.False(closedSide.button.gameObject.activeSelf);
-        Assert.Equal(new[] { "1", "2", "1 - 1" }, Stage.Texts());
+        Menu.ChallengeList();
+        var list = Stage.Get<ChallengeListSavePosition>("Saga-1");
+        Assert.True(Menu.Challenge("Challenge-2").iconLocked.activeSelf);
+        Assert.False(Menu.Challenge("Challenge-2").text_challengeNumber.gameObject.activeSelf);
+        Assert.False(Menu.Challenge("Challenge-1-1").button.gameObject.activeSelf);
         Assert.Equal(new Vector2(0, 0.5f), list.thisScrollRect.normalizedPosition);
-
         list.thisScrollRect.normalizedPosition = new Vector2(0, 0.2f);
         list.SavePosition();
-        list = List();
-        Stage.Frames(1);
-        Assert.Equal(new Vector2(0, 0.2f), list.thisScrollRect.normalizedPosition);
+
+        DataManager.SetChallengeProgress(2);
+        DataManager.TriggerLevelComplete("Challenge-1");
+        Menu.ChallengeList();
+        ChallengeSelect done = Menu.Challenge("Challenge-1"), open = Menu.Challenge("Challenge-2");
+
+        Assert.Equal(done.completedChallengeColor, done.text_challengeNumber.color);
+        Assert.Equal(done.completedChallengeColor, done.button.GetComponent<Outline>().effectColor);
+        Assert.Equal(open.uncompletedChallengeColor, open.text_challengeNumber.color);
+        Assert.NotEqual(open.completedChallengeColor, open.uncompletedChallengeColor);
+        Assert.False(open.iconLocked.activeSelf);
+        Assert.True(Menu.Challenge("Challenge-1-1").button.gameObject.activeSelf);
+        Assert.Equal(new[] { "1", "2", "1 - 1", "Next Saga" }, Stage.Texts());
+        Assert.Equal(new Vector2(0, 0.2f), Stage.Get<ChallengeListSavePosition>("Saga-1").thisScrollRect.normalizedPosition);
     }
 
     [Fact]
@@ -117,9 +99,8 @@ public class MenuSelectionTests
         Menu.Start();
         DataManager.SetChallengeProgress(2);
         DataManager.TriggerLevelComplete("Challenge-1");
-        var main = Menu.Challenge(2);
-        var side = Menu.Challenge(1, Menu.Challenge(1));
-        Stage.Frames(1);
+        Menu.ChallengeList();
+        ChallengeSelect main = Menu.Challenge("Challenge-2"), side = Menu.Challenge("Challenge-1-1");
 
         main.OpenInfoWindow();
         var panel = Menu.Panel();
@@ -151,12 +132,10 @@ public class MenuSelectionTests
     public void ALockedChallengeOpensNothing()
     {
         Menu.Start();
-        var locked = Menu.Challenge(2);
-        var side = Menu.Challenge(1, Menu.Challenge(1));
-        Stage.Frames(1);
+        Menu.ChallengeList();
 
-        locked.OpenInfoWindow();
-        side.OpenInfoWindow();
+        Menu.Challenge("Challenge-2").OpenInfoWindow();
+        Menu.Challenge("Challenge-1-1").OpenInfoWindow();
 
         Assert.Empty(Object.FindObjectsOfType<UIChallengeInfoPanel>());
         Assert.Equal("", DataManager.GetCurrentChallengeLevel());
@@ -167,9 +146,9 @@ public class MenuSelectionTests
     public void StartingAChallengeSpendsEnergyPlaysBattleMusicAndLoadsItsSceneOrOffersMoreEnergy()
     {
         Menu.Start();
-        var music = Menu.Music();
-        var challenge = Menu.Challenge(1);
-        Stage.Frames(1);
+        Menu.ChallengeList();
+        var music = Menu.Kept<GameMusicController>("GameMusic");
+        var challenge = Menu.Challenge("Challenge-1");
         challenge.OpenInfoWindow();
         Stage.Frames(1);
 

@@ -14,13 +14,9 @@ public class MenuServicesTests
     public void SettingsSaveAndApplyVolumeAndQualityAndHighlightTheChosenQuality()
     {
         Menu.Start();
-        var music = Menu.Music();
-        var settings = Stage.Make<GameSettingsController>(init: s =>
-        {
-            s.selectedColor = new Color32(255, 200, 0, 255);
-            s.unselectedColor = new Color32(90, 90, 90, 255);
-        });
+        var settings = Stage.Get<GameSettingsController>("Settings");
         Stage.Frames(1);
+        var music = Menu.Kept<GameMusicController>("GameMusic");
         Assert.Equal(1f, settings.volumeControl.value);
         Assert.Equal((Color)settings.selectedColor, settings.iconHigh.color);
 
@@ -43,12 +39,13 @@ public class MenuServicesTests
     {
         Menu.Start();
         PlayerPrefs.SetFloat("Music Volume", 0.5f);
-        var music = Menu.Music();
-        Menu.Music();
         Stage.Frames(1);
+        var music = Menu.Kept<GameMusicController>("GameMusic");
         var source = music.GetComponent<AudioSource>();
+        Stage.Load("MainMenu");
+        Stage.Frames(1);
 
-        Assert.Single(Object.FindObjectsOfType<GameMusicController>());
+        Assert.Same(music, Object.FindObjectsOfType<GameMusicController>().Single());
         Assert.Same(music.mainMenu, source.clip);
         Assert.True(source.isPlaying);
         Assert.Equal(0.5f, source.volume);
@@ -60,22 +57,15 @@ public class MenuServicesTests
         Assert.Same(music.mainMenu, source.clip);
     }
 
-    static RewardVideoController Videos() => Stage.Make<RewardVideoController>(init: v =>
-    {
-        v.available = new Color32(0, 255, 0, 255);
-        v.active = new Color32(0, 0, 255, 255);
-        v.unavailable = new Color32(128, 128, 128, 255);
-    });
-
     static string[] Labels(RewardVideoController v) => new[] { v.textRewardEnergy.text, v.textRewardExp.text, v.textRewardDrop.text };
 
     [Fact]
     public void WatchedVideosGrantEnergyBonusesOrARetryAndTheButtonsFollow()
     {
         Menu.Start();
-        var ads = Menu.Ads();
-        var videos = Videos();
+        var videos = Stage.Get<RewardVideoController>("RewardVideos");
         Stage.Frames(1);
+        var ads = Menu.Kept<AdsController>("AdsController");
         Assert.Equal(new[] { "Watch", "Watch", "Watch" }, Labels(videos));
         Assert.Equal((Color)videos.available, videos.buttonRewardExp.color);
 
@@ -120,9 +110,9 @@ public class MenuServicesTests
     public void AnUnwatchedVideoGrantsNothing()
     {
         Menu.Start();
-        var ads = Menu.Ads();
-        var videos = Videos();
+        var videos = Stage.Get<RewardVideoController>("RewardVideos");
         Stage.Frames(1);
+        var ads = Menu.Kept<AdsController>("AdsController");
         MisavikAdsMediation.watchRewardedVideos = false;
 
         videos.EnergyRewardVideo();
@@ -143,8 +133,8 @@ public class MenuServicesTests
     public void AnInterstitialShowsOnlyFromTheThirdTurnAndThenTheCountStartsAgain()
     {
         Menu.Start();
-        var ads = Menu.Ads();
         Stage.Frames(1);
+        var ads = Menu.Kept<AdsController>("AdsController");
 
         for (int turn = 1; turn <= 3; turn++)
         {
@@ -158,14 +148,14 @@ public class MenuServicesTests
         Assert.True(MisavikAdsMediation.interstitialLoaded);
     }
 
+    /// <summary>The menu, with the player signed out before its first frame (the sign-in at its start undone).</summary>
     static GooglePlayServicesController SignedOut(bool failSignIn)
     {
         Menu.Start();
         PlayGamesPlatform.Instance.user.authenticated = false;
         PlayGamesPlatform.Instance.user.failSignIn = failSignIn;
-        var playGames = Stage.Make<GooglePlayServicesController>();
         Stage.Frames(1);
-        return playGames;
+        return Stage.Get<GooglePlayServicesController>("PlayGames");
     }
 
     [Fact]
@@ -217,7 +207,7 @@ public class MenuServicesTests
         GooglePlayServicesController.UnlockAchievement("Power Over 9000");
         Stage.Frames(1);
 
-        Assert.Equal(new[] { "Login to unlock achievement!" }, Stage.Texts().Where(t => t != "").ToArray());
+        Assert.Single(Stage.Texts(), "Login to unlock achievement!");
         Assert.True(DataManager.IsItemUnlocked("Power Over 9000"));
         Assert.Empty(PlayGamesPlatform.Instance.achievements);
     }
@@ -230,7 +220,8 @@ public class MenuServicesTests
         File.Delete(screenshot);
         var calls = AndroidJavaObject.calls;
 
-        Stage.Make<ScreenshotShare>().ShareScreenshotWithText();
+        var share = Stage.Get<ScreenshotShare>("Share");
+        share.ShareScreenshotWithText();
 
         Assert.True(File.Exists(screenshot));
         Assert.Contains("android.net.Uri.parse(file://" + screenshot + ")", calls);
@@ -239,7 +230,7 @@ public class MenuServicesTests
         Assert.Equal("com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent.createChooser)", calls.Last());
 
         calls.Clear();
-        Stage.Make<ScreenshotShare>().ShareGame();
+        share.ShareGame();
         Assert.Contains(calls, c => c.Contains("EXTRA_TEXT") && c.Contains("id=" + Application.bundleIdentifier));
     }
 
@@ -247,16 +238,16 @@ public class MenuServicesTests
     public void TheNewsPanelHidesWhenNoFeedButtonIsEnabled()
     {
         Menu.Start();
-        var news = Stage.Make<WelleNexNewsController>(init: n => { foreach (var feed in n.feeds) feed.AddComponent<Button>(); }, arrayLength: 2);
+        var news = Stage.Get<WelleNexNewsController>("News");
         Stage.Frames(1);
         Assert.False(news.newsPanel.activeSelf);
         Stage.Frames(16);
         Assert.True(news.newsPanel.activeSelf);
 
-        news.feeds[0].GetComponent<Button>().enabled = false;
+        foreach (var feed in news.feeds.Skip(1)) feed.GetComponent<Button>().enabled = false;
         Stage.Frames(31);
         Assert.True(news.newsPanel.activeSelf);
-        news.feeds[1].GetComponent<Button>().enabled = false;
+        news.feeds[0].GetComponent<Button>().enabled = false;
         Stage.Frames(31);
         Assert.False(news.newsPanel.activeSelf);
     }
@@ -267,12 +258,8 @@ public class MenuServicesTests
         Menu.Start();
         DataManager.SetStat(DataManager.level, 3);
         DataManager.SetStat(TotalGameTime.totalGameTime, 3725);
-        var analytics = Stage.Make<GoogleAnalytics>("Analytics", a =>
-        {
-            a.gameObject.AddComponent<AnalyticsScreenTracker>();
-            a.gameObject.AddComponent<TotalGameTime>();
-        });
         Stage.Frames(30);
+        var analytics = Stage.Get<GoogleAnalytics>("Analytics");
 
         Assert.Equal(new[] { "Player: Rice - Level: 3 - Time: 01:02:05" }, analytics.screensLogged);
         Assert.InRange(DataManager.GetStat(TotalGameTime.totalGameTime), 3725.9f, 3726.1f);
@@ -282,10 +269,10 @@ public class MenuServicesTests
     public void TheFrameCounterShowsFramesPerSecondTheMenuCameraDriftsAndAKeptObjectOutlivesTheScene()
     {
         Menu.Start();
-        var start = new Vector3(0, 1, -10);
-        var fps = Stage.Make<FramerateCounter>();
-        var camera = Stage.Make<MainMenuCamera>(init: c => c.transform.position = start);
-        var kept = Stage.Make<DontDestroyOnLoad>();
+        var fps = Stage.Get<FramerateCounter>("FramerateCounter");
+        var camera = Stage.Get<MainMenuCamera>("Menu Camera");
+        var kept = Stage.Get<DontDestroyOnLoad>("Analytics");
+        Vector3 start = camera.transform.position;
         Stage.Frames(1);
         Assert.Equal("FPS: 0", fps.fpsCounterText.text);
         Stage.Frames(60);

@@ -1,19 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-/// <summary>The menu screens' objects, built as their scenes hold them, for the menu tests.</summary>
+/// <summary>The menu scenes as the host builds them, for the menu tests.</summary>
 static class Menu
 {
-    /// <summary>A fresh start with the menu scene's UIController (first-run setup, signed in).</summary>
+    /// <summary>A fresh start in the menu scene, whose UIController sets up a new player (signed in).</summary>
     public static void Start()
     {
         Stage.Fresh();
-        Stage.Make<UIController>();
+        Stage.Load("MainMenu");
     }
 
     public static float PP => DataManager.GetStat(DataManager.powerPoints);
@@ -34,86 +32,28 @@ static class Menu
         return loaded;
     }
 
-    /// <summary>A challenge button named as its level: "Challenge-N", or "Challenge-N-M" under its parent.</summary>
-    public static ChallengeSelect Challenge(int index, ChallengeSelect parent = null) =>
-        Stage.Make<ChallengeSelect>((parent ? parent.name : "Challenge") + "-" + index, c =>
-        {
-            c.challengeIndex = index;
-            c.parent = parent ? parent.gameObject : null;
-            c.isMainChallenge = !parent;
-            c.completedChallengeColor = Color.blue;
-            c.uncompletedChallengeColor = Color.red;
-            c.challangeInfoPanel = Resources.Load("UI/UI-ChallengeInfoPanel") as GameObject;
-        });
+    /// <summary>After a frame of the menu (its kept objects start), the saga's challenge list and its first frame.</summary>
+    public static void ChallengeList(string saga = "Saga-1")
+    {
+        Stage.Frames(1);
+        DataManager.SetSaga(saga);
+        Stage.Load("ModeSelection");
+        Stage.Frames(1);
+    }
+
+    public static ChallengeSelect Challenge(string name) => Stage.Get<ChallengeSelect>(name);
 
     public static UIChallengeInfoPanel Panel() => Object.FindObjectsOfType<UIChallengeInfoPanel>().Single();
 
-    public static GameMusicController Music() => Stage.Make<GameMusicController>("GameMusic", m =>
-    {
-        m.gameObject.AddComponent<AudioSource>();
-        m.mainMenu = new AudioClip { name = "Menu" };
-        m.battleMusic = new[] { new AudioClip { name = "Battle-1" }, new AudioClip { name = "Battle-2" } };
-    }, "GameMusic");
-
-    public static AdsController Ads() => Stage.Make<AdsController>("AdsController", tag: "AdsController");
+    public static T Kept<T>(string tag) => GameObject.FindWithTag(tag).GetComponent<T>();
 
     public static GameObject Hint => Resources.Load("UI/UI-HintWindow") as GameObject;
 
-    /// <summary>
-    /// The customization screen: the controller and the rows that <paramref name="rows"/> adds are woken
-    /// together when the canvas turns on, as a scene's objects are, since each looks the other up.
-    /// </summary>
-    public static UICharacterCustomization Customization(Action<Transform> rows = null)
+    /// <summary>After a frame of the menu (the screen opens on its first tab), another tab opened as its button does, and a frame.</summary>
+    public static void Tab(string tab)
     {
-        var canvas = new GameObject("Canvas");
-        canvas.SetActive(false);
-        var ui = Under<UICharacterCustomization>(canvas.transform, "CustomizationController");
-        rows?.Invoke(canvas.transform);
-        canvas.SetActive(true);
-        return ui;
+        Stage.Frames(1);
+        Stage.Get<UICharacterCustomization>("CustomizationController").OpenPanel(Scenes.objects["Panel-" + tab]);
+        Stage.Frames(1);
     }
-
-    public static StatUpgrade Stat(Transform canvas, string statName, int cost, int level) =>
-        Under<StatUpgrade>(canvas, statName, s =>
-        {
-            s.gameObject.AddComponent<Image>();
-            s.statName = statName;
-            s.statRank = 1;
-            s.statValue = 1;
-            s.statCost = cost;
-            s.requredLevelToUnlock = level;
-            s.activeStar = Color.white;
-            s.unactiveStar = Color.black;
-        }, "StatUpgrade");
-
-    public static AbilityUpgrade Ability(string type, string ability, int cost, int level) =>
-        Stage.Make<AbilityUpgrade>(ability, a =>
-        {
-            a.abilityType = type;
-            a.ability = Resources.Load("PhysicalAttacks/Player/" + ability) as GameObject;
-            a.abilityCost = cost;
-            a.requiredLevelToUnlock = level;
-            a.panels[0].AddComponent<Image>();
-        }, arrayLength: 4);
-
-    /// <summary>A node of the transformation tree, under the group of its tree level; the form itself is a prefab, off the scene.</summary>
-    public static TransformationUpgrade Form(string form, int level, int cost, params TransformationUpgrade[] children)
-    {
-        var transformation = new GameObject(form);
-        transformation.SetActive(false);
-        GameObject group = GameObject.Find("Tree-" + level) ?? new GameObject("Tree-" + level);
-        return Stage.Make<TransformationUpgrade>(form, t =>
-        {
-            t.transform.parent = group.transform;
-            t.transformation = transformation.AddComponent<TransformationAbility>();
-            t.transformationLevel = level;
-            t.transformationCost = cost;
-            t.requiredLevelToUnlock = 2;
-            t.children = children.ToList();
-            t.panelLocked.AddComponent<Image>();
-        });
-    }
-
-    static T Under<T>(Transform parent, string name, Action<T> init = null, string tag = "Untagged") where T : Component =>
-        Stage.Make<T>(name, c => { c.transform.parent = parent; init?.Invoke(c); }, tag);
 }
