@@ -14,6 +14,9 @@ public static class Scenes
     /// <summary>The objects the scene building made, by name, active or not, as a button's On Click references them.</summary>
     public static readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 
+    /// <summary>The colours the inspector gives a locked or unselected element and a chosen one.</summary>
+    static readonly Color32 dim = new Color32(90, 90, 90, 255), highlight = new Color32(255, 200, 0, 255);
+
     /// <summary>The sagas and the challenge that completes each.</summary>
     static readonly (string name, int lastChallenge, string line1, string line2)[] sagas =
         { ("Saga-1", 1, "First", "Saga"), ("Saga-2", 2, "Second", "Saga") };
@@ -68,7 +71,7 @@ public static class Scenes
         string[] characters = Prefabs("Characters/Player Characters").ToArray();
         Make<CharacterSelection>("CharacterSelection", selection =>
         {
-            selection.disabledColor = new Color32(90, 90, 90, 255);
+            selection.disabledColor = dim;
             selection.characterButtons = characters.Select(c => Part<Image>("Button-" + c, selection.transform)).ToArray();
             selection.characterAvatars = characters.Select(c => Part<Transform>(c, selection.transform).gameObject).ToArray();
         });
@@ -76,7 +79,7 @@ public static class Scenes
         {
             videos.available = new Color32(0, 200, 0, 255);
             videos.active = new Color32(0, 120, 255, 255);
-            videos.unavailable = new Color32(90, 90, 90, 255);
+            videos.unavailable = dim;
         });
 
         SagaSelection previous = null;
@@ -89,17 +92,17 @@ public static class Scenes
                 s.sagaNameLine2 = saga.line2;
                 s.textSagaName.text = saga.line1 + "\n" + saga.line2;
                 s.icons = new[] { "Locked", "Unlocked", "Completed" }.Select(icon => new Sprite { name = icon }).ToArray();
-                s.colorIsLocked = new Color32(90, 90, 90, 255);
+                s.colorIsLocked = dim;
                 s.colorIsUnlocked = new Color32(255, 255, 255, 255);
-                s.colorIsCompleted = new Color32(255, 200, 0, 255);
+                s.colorIsCompleted = highlight;
             });
 
         Customization();
 
         Make<GameSettingsController>("Settings", settings =>
         {
-            settings.selectedColor = new Color32(255, 200, 0, 255);
-            settings.unselectedColor = new Color32(90, 90, 90, 255);
+            settings.selectedColor = highlight;
+            settings.unselectedColor = dim;
         });
         Make<GooglePlayServicesController>("PlayGames");
         Make<ScreenshotShare>("Share");
@@ -124,8 +127,8 @@ public static class Scenes
         string[] tabs = { "Stats", "StatUpgrades", "Abilities", "Transformations" };
         var ui = Make<UICharacterCustomization>("CustomizationController", c =>
         {
-            c.buttonActiveColor = new Color32(255, 200, 0, 255);
-            c.buttonUnactiveColor = new Color32(90, 90, 90, 255);
+            c.buttonActiveColor = highlight;
+            c.buttonUnactiveColor = dim;
             c.panels = tabs.Select(tab => Part<Transform>("Panel-" + tab, c.transform).gameObject).ToArray();
             c.panelButtons = tabs.Select(tab => Part<Button>("Tab-" + tab, c.transform)).ToArray();
         }, canvas.transform);
@@ -140,10 +143,10 @@ public static class Scenes
                 s.statValue = 1;
                 s.statCost = 1;
                 s.requredLevelToUnlock = level;
-                s._colorLocked = new Color32(90, 90, 90, 255);
+                s._colorLocked = dim;
                 s._colorUnlocked = new Color32(255, 255, 255, 255);
-                s.activeStar = new Color32(255, 200, 0, 255);
-                s.unactiveStar = new Color32(90, 90, 90, 255);
+                s.activeStar = highlight;
+                s.unactiveStar = dim;
             }, Panel("StatUpgrades"), "StatUpgrade");
 
         foreach (string folder in new[] { "PhysicalAttacks/Player", "EnergyAttacks/Player" })
@@ -157,7 +160,7 @@ public static class Scenes
                     a.ability = Resources.Load(folder + "/" + attack) as GameObject;
                     a.abilityCost = cost;
                     a.requiredLevelToUnlock = level;
-                    a._lockedColor = new Color32(90, 90, 90, 255);
+                    a._lockedColor = dim;
                     a.panels[0].AddComponent<Image>();
                 }, Panel("Abilities"));
             }
@@ -175,7 +178,7 @@ public static class Scenes
                 t.transformationLevel = level;
                 t.transformationCost = 3;
                 t.requiredLevelToUnlock = 1 + 2 * level;
-                t._lockedColor = new Color32(90, 90, 90, 255);
+                t._lockedColor = dim;
                 t.children = tree.Where(child => child.transformationLevel == level + 1).ToList();
                 t.panelLocked.AddComponent<Image>();
             }, group));
