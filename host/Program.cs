@@ -48,9 +48,10 @@ static class Program
             if (words[0] == "quit") break;
             int frames;
             try { frames = Command(words); }
-            catch (TargetInvocationException e)
+            catch (Exception e) when (e is TargetInvocationException || e is FormatException)
             {
-                Console.WriteLine("  error: " + e.InnerException.Message);
+                // What the tapped method threw, or an argument that is not of its parameter's type.
+                Console.WriteLine("  error: " + (e.InnerException ?? e).Message);
                 frames = 1;
             }
             if (frames < 0) Console.WriteLine(Help);
