@@ -17,7 +17,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
 
-static class Program
+public static class Program
 {
     const string Help = "commands: tap <object> <method or field> [argument] | screen | move <x> <y> | press <Attack|Blast|Block|Energy>"
         + " | release <button> | wait <frames> | quit   (a name with spaces goes in quotes)";
@@ -169,11 +169,12 @@ static class Program
     }
 
     /// <summary>
-    /// Animation clips are art; this sends their events. A rush steps in first; an attack step hits
+    /// Animation clips are art; this sends their events. A rush steps in to its target first, and its
+    /// step starts once it is there (a body stops it at the target's surface); an attack step hits
     /// at 0.1 s and ends at 0.3 s (the third step is the final one and knocks down); a blast is
     /// charged at 0.1 s, released at 0.3 s and ends at 0.5 s; a transformation ends after 1 s.
     /// </summary>
-    static void PlayClips()
+    public static void PlayClips()
     {
         foreach (var actions in UnityEngine.Object.FindObjectsOfType<CharacterActions>())
         {
@@ -191,10 +192,10 @@ static class Program
                 if (actions.attacking && actions.currentAttack == actions.attacks.rushAttack)
                 {
                     form.SendMessage("SetStepInSpeed", 12f);
-                    form.SendMessage("TriggerStepIn", 0.25f);
+                    form.SendMessage("TriggerStepIn", actions.TargetDistance() / 12f);
                 }
             }
-            if (name == null) continue;
+            if (name == null || actions.triggerStepIn && actions.currentAttack == actions.attacks.rushAttack) continue;
             if (clip.ended)
             {
                 clip.ended = false;

@@ -845,6 +845,7 @@ public class EnemyAI : MonoBehaviour
     {
         characterActions.attacking = false;
         characterActions.blasting = false;
+        characterActions.blocking = false;
         characterActions.poweringUp = false;
         characterActions.falling = false;
         characterActions.hit = false;

@@ -18,8 +18,10 @@ public class UIController : MonoBehaviour
         GooglePlayServicesController.GlobalGPGLogin();
     }
 
+    /// <summary>A scene left while paused (the moves list) does not leave the next one paused.</summary>
     public void LoadLevel(string levelName)
     {
+        Time.timeScale = 1f;
         SceneManager.LoadScene(levelName);
     }
 
@@ -35,22 +37,30 @@ public class UIController : MonoBehaviour
 
     /// <summary>
     /// Moves on to the challenge after the current one of the same kind, stores it as
-    /// ChallengeSelect.OpenInfoWindow does, and loads its scene.
+    /// ChallengeSelect.OpenInfoWindow does, and loads its scene. After the last challenge in the
+    /// data there is no next one: nothing is stored or loaded.
     /// </summary>
     public void NextChallenge()
     {
-        if (DataManager.IsMainChallenge())
+        bool isMain = DataManager.IsMainChallenge();
+        int index = DataManager.GetChallengeIndex(), sideIndex = DataManager.GetSideChallengeIndex();
+        string levelName = isMain ? "Challenge-" + (index + 1) : "Challenge-" + index + "-" + (sideIndex + 1);
+        GameObject next = Resources.Load("Challenges/" + levelName) as GameObject;
+        if (next == null)
         {
-            DataManager.SetChallengeIndex(DataManager.GetChallengeIndex() + 1);
+            return;
+        }
+
+        if (isMain)
+        {
+            DataManager.SetChallengeIndex(index + 1);
         }
         else
         {
-            DataManager.SetSideChallengeIndex(DataManager.GetSideChallengeIndex() + 1);
+            DataManager.SetSideChallengeIndex(sideIndex + 1);
         }
 
-        string levelName = StageController.CurrentChallengeName();
-        Challenge challenge = (Resources.Load("Challenges/" + levelName) as GameObject).GetComponent<Challenge>();
-
+        Challenge challenge = next.GetComponent<Challenge>();
         DataManager.SetCurrentChallengeLevel(levelName);
         DataManager.SetCurrentChallengeScene(challenge.sceneName);
         LoadLevel(challenge.sceneName);

@@ -98,6 +98,33 @@ public class BattleCombatTests
     }
 
     [Fact]
+    public void RushFromAfarStepsInToTheTargetStopsAtItAndHits()
+    {
+        Stage.Fresh();
+        Equip(DataManager.rushAttack, "Rush - Dash Punch");
+        Open();
+        CharacterActions player = Player, enemy = Enemy();
+        Place(player, 0);
+        Place(enemy, 4.5f, -1);
+        Stage.Frames(95);
+        Place(player, 0);
+        Place(enemy, 4.5f, -1);
+        long health = enemy.characterStats.curHealth;
+
+        // The clips as the host plays them.
+        CrossPlatformInputManager.SetButtonDown("Attack");
+        for (int i = 0; i < 20; i++)
+        {
+            Program.PlayClips();
+            Stage.Frames();
+            CrossPlatformInputManager.SetButtonUp("Attack");
+        }
+        Assert.True(enemy.characterStats.curHealth < health);
+        Assert.True(player.transform.position.x < enemy.transform.position.x);
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
     public void ComboHitsDealDamageAndEnergyStunKnockDownAndChainOnABufferedPress()
     {
         Stage.Fresh();

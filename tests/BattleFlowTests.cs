@@ -146,6 +146,8 @@ public class BattleFlowTests
         var ai = keeper.GetComponent<EnemyAI>();
         Assert.Equal(1, ai.numberOfTransformationStages);
 
+        // Blocking as its health reaches a third does not keep it from transforming.
+        keeper.blocking = true;
         keeper.characterStats.curHealth = 1;
         Stage.Frames(3);
         CrossPlatformInputManager.SetAxis("Horizontal", 1);

@@ -101,6 +101,10 @@ public class MenuServicesTests
         Assert.Equal("Challenge-2", DataManager.GetCurrentChallengeLevel());
         Assert.Equal(2, DataManager.GetChallengeIndex());
         Assert.Equal(11, DataManager.GetGameEnergy());
+        // Challenge-2 is the last in the data: there is no next one to store or load.
+        Assert.Null(Menu.Loaded(ads.ShowRewardVideo));
+        Assert.Equal("Challenge-2", DataManager.GetCurrentChallengeLevel());
+        Assert.Equal(2, DataManager.GetChallengeIndex());
         Stage.Frames(1);
         Assert.Contains("+2 Energy Ad Reward", Stage.Texts());
         Assert.Null(Engine.lastException);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics, kept plain: every collider is a sphere sized from its object's
 // scale (or its radius field). Triggers get OnTriggerEnter when they start to overlap another
-// collider; CharacterController.Move moves the transform and reports the colliders it touches.
+// collider; CharacterController.Move moves the transform, stops at the solid colliders it runs
+// into and reports the colliders it touches.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -37,14 +38,25 @@ namespace UnityEngine
         /// <summary>True when the last Move went down and something put the character back up, as a floor does.</summary>
         public bool isGrounded => movedDown && transform.position.y > lastMoveEnd.y + 1e-4f;
 
+        /// <summary>
+        /// Moves by motion; a solid collider stops the character at its surface (or where it already
+        /// was, when they overlapped before), sliding round it, while a move apart stays free.
+        /// </summary>
         public void Move(Vector3 motion)
         {
+            Vector3 start = transform.position;
             transform.position += motion;
-            lastMoveEnd = transform.position;
             movedDown = motion.y < 0;
             foreach (var other in Physics.LiveColliders())
                 if (other != this && !other.isTrigger && !Physics.Ignored(this, other) && Overlaps(other))
+                {
+                    Vector3 away = transform.position - other.transform.position;
+                    float reach = System.Math.Min(Vector3.Distance(start, other.transform.position), WorldRadius + other.WorldRadius);
+                    if (away.magnitude < reach)
+                        transform.position = other.transform.position + (away.magnitude > 0 ? away.normalized : -motion.normalized) * reach;
                     gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = other });
+                }
+            lastMoveEnd = transform.position;
         }
     }
 
