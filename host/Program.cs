@@ -1,8 +1,8 @@
 // The start: a console host that does the engine's part for a play session on the stand-ins.
 // On each scene load it builds that scene's objects (Scenes.cs); it reads typed commands as the
-// touch screen, runs frames, sends the events of the animation clips the characters play, and
-// prints the texts that changed on screen and what the outside services received. The game's
-// logic is in src/.
+// touch screen (a press of a button shown, a drag, the battle's stick and buttons), runs frames,
+// sends the events of the animation clips that the characters and the UI play, and prints the
+// texts that changed on screen and what the outside services received. The game's logic is in src/.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,12 +19,13 @@ using UnityStandardAssets.CrossPlatformInput;
 
 public static class Program
 {
-    const string Help = "commands: tap <object> <method or field> [argument] | screen | move <x> <y> | press <Attack|Blast|Block|Energy>"
+    const string Help = "commands: tap <button> | drag <slider or list> <value> | screen | move <x> <y> | press <Attack|Blast|Block|Energy>"
         + " | release <button> | wait <frames> | quit   (a name with spaces goes in quotes)";
     static readonly string[] Buttons = { "Attack", "Blast", "Block", "Energy" };
     static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
     static List<string> received = new List<string>();
     static readonly Dictionary<CharacterActions, Clip> clips = new Dictionary<CharacterActions, Clip>();
+    static readonly Dictionary<Animator, float> closing = new Dictionary<Animator, float>();
 
     class Clip { public string name; public int step = 1; public float time; public bool ended; }
 
@@ -48,10 +49,10 @@ public static class Program
             if (words[0] == "quit") break;
             int frames;
             try { frames = Command(words); }
-            catch (Exception e) when (e is TargetInvocationException || e is FormatException)
+            catch (Exception e)
             {
-                // What the tapped method threw, or an argument that is not of its parameter's type.
-                Console.WriteLine("  error: " + (e.InnerException ?? e).Message);
+                // What a button's On Click threw; as in the engine, the session goes on.
+                Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
                 frames = 1;
             }
             if (frames < 0) Console.WriteLine(Help);
@@ -67,10 +68,29 @@ public static class Program
         string arg = words.Length > 1 ? words[1] : "";
         switch (words[0])
         {
-            case "tap" when words.Length > 2 && Tap(words[1], words[2], words.Length > 3 ? words[3] : null):
-                return 1;
+            case "tap" when words.Length == 2:
+                Button button = ButtonsShown().FirstOrDefault(b => b.name == arg);
+                if (button is null) Console.WriteLine("  no button " + arg + " is shown");
+                else button.onClick.Invoke();
+                return button is null ? 0 : 1;
+            case "drag" when words.Length == 3 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float value):
+                Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>().FirstOrDefault(b => b.name == arg && b.enabled && b.interactable);
+                ScrollRect list = UnityEngine.Object.FindObjectsOfType<ScrollRect>().FirstOrDefault(l => l.name == arg && l.enabled);
+                if (slider is not null)
+                {
+                    slider.value = value;
+                    slider.onValueChanged.Invoke(value);
+                }
+                else if (list is not null)
+                {
+                    list.verticalNormalizedPosition = value;
+                    list.onValueChanged.Invoke(list.normalizedPosition);
+                }
+                else Console.WriteLine("  no slider or list " + arg + " is shown");
+                return slider is null && list is null ? 0 : 1;
             case "screen":
                 foreach (Text text in OnScreen()) Print(text, text.text);
+                Console.WriteLine("  buttons: " + string.Join(", ", ButtonsShown().Select(b => b.name.Contains(' ') ? "\"" + b.name + "\"" : b.name)));
                 return 0;
             case "move" when words.Length == 3 && float.TryParse(words[1], out float x) && float.TryParse(words[2], out float y):
                 CrossPlatformInputManager.SetAxis("Horizontal", x);
@@ -86,39 +106,6 @@ public static class Program
                 return frames;
         }
         return -1;
-    }
-
-    /// <summary>
-    /// What a button's On Click does: calls the public method on the component of the named active
-    /// object that has it, the argument taken as its parameter type. Where the name is a field or a
-    /// property, it is set instead, as dragging a slider or a scroll list does.
-    /// </summary>
-    static bool Tap(string objectName, string member, string argument)
-    {
-        foreach (Component component in UnityEngine.Object.FindObjectsOfType<Component>().Where(c => c.name == objectName))
-        {
-            Type type = component.GetType();
-            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == member && m.GetParameters().Length <= 1);
-            FieldInfo field = type.GetField(member);
-            PropertyInfo property = type.GetProperty(member);
-            if (method != null) method.Invoke(component, method.GetParameters().Select(p => Argument(argument, p.ParameterType)).ToArray());
-            else if (field != null) field.SetValue(component, Argument(argument, field.FieldType));
-            else if (property != null && property.CanWrite) property.SetValue(component, Argument(argument, property.PropertyType));
-            else continue;
-            return true;
-        }
-        return false;
-    }
-
-    /// <summary>A number or a text as is; an object is one of the scene's by name, else a resource by path.</summary>
-    static object Argument(string text, Type type)
-    {
-        if (text == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-        if (type == typeof(string)) return text;
-        if (type.IsPrimitive) return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-        GameObject go = Scenes.objects.TryGetValue(text, out GameObject built) && built ? built : GameObject.Find(text);
-        if (!go) go = Resources.Load(text) as GameObject;
-        return type == typeof(GameObject) || !go ? go : go.GetComponent(type);
     }
 
     /// <summary>
@@ -150,6 +137,9 @@ public static class Program
 
     static void Print(Text text, string value) => Console.WriteLine("  " + text.name + ": " + value.Replace("\n", " "));
 
+    /// <summary>The buttons that a touch can press: active in the hierarchy, enabled and interactable.</summary>
+    static IEnumerable<Button> ButtonsShown() => UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable);
+
     static IEnumerable<Text> OnScreen() => UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != "");
 
     /// <summary>What the outside services have received so far, a line each, as their stand-ins keep it.</summary>
@@ -172,10 +162,18 @@ public static class Program
     /// Animation clips are art; this sends their events. A rush steps in to its target first, and its
     /// step starts once it is there (a body stops it at the target's surface); an attack step hits
     /// at 0.1 s and ends at 0.3 s (the third step is the final one and knocks down); a blast is
-    /// charged at 0.1 s, released at 0.3 s and ends at 0.5 s; a transformation ends after 1 s.
+    /// charged at 0.1 s, released at 0.3 s and ends at 0.5 s; a transformation ends after 1 s. A
+    /// panel's closing clip, which its script starts with the Close parameter, ends after 0.25 s in
+    /// HidePanel.
     /// </summary>
     public static void PlayClips()
     {
+        foreach (var animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.GetBool("Close")))
+        {
+            closing[animator] = closing.GetValueOrDefault(animator) + Time.deltaTime;
+            if (closing[animator] >= 0.25f) animator.gameObject.SendMessage("HidePanel");
+        }
+
         foreach (var actions in UnityEngine.Object.FindObjectsOfType<CharacterActions>())
         {
             Animator animator = actions.animController;

@@ -1,12 +1,13 @@
 // The scenes' objects, built by the host on each scene load as the scene files would hold them
-// (scenes are not files here): the inspector's values are chosen once below, art is blank. The
-// tests build their scenes through this class too.
+// (scenes are not files here): the inspector's values are chosen once below, with each button's
+// On Click, art is blank. The tests build their scenes through this class too.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static class Scenes
@@ -41,8 +42,16 @@ public static class Scenes
             camera.AddComponent<Camera>();
             camera.AddComponent<CameraController>();
             new GameObject("Audio Listener") { tag = "AudioListner" };
-            // The end and pause screens' buttons.
-            Make<UIController>("UIController");
+            // The stage's buttons: a video for a retry or for the next challenge, and back to the menu
+            // with its music. The ads and the music are the objects kept from the menu.
+            AdsController Ads() => GameObject.FindWithTag("AdsController").GetComponent<AdsController>();
+            Make<UIController>("UIController", ui =>
+            {
+                Wire(Part("Button-Retry", ui.transform), () => Ads().SetRewardType(DataManager.rewardRetry), () => Ads().ShowRewardVideo());
+                Wire(Part("Button-NextChallenge", ui.transform), () => Ads().SetRewardType(DataManager.rewardNextChallenge), () => Ads().ShowRewardVideo());
+                Wire(Part("Button-Menu", ui.transform), () => GameObject.FindWithTag("GameMusic").GetComponent<GameMusicController>().PlayMenuMusic(),
+                    () => ui.LoadLevel("MainMenu"));
+            });
         }
     }
 
@@ -73,6 +82,7 @@ public static class Scenes
         {
             selection.disabledColor = dim;
             selection.characterButtons = characters.Select(c => Part<Image>("Button-" + c, selection.transform)).ToArray();
+            foreach (Image button in selection.characterButtons) Wire(button.gameObject, () => selection.SetCharacter(button.name.Substring("Button-".Length)));
             selection.characterAvatars = characters.Select(c => Part<Transform>(c, selection.transform).gameObject).ToArray();
         });
         Make<RewardVideoController>("RewardVideos", videos =>
@@ -80,6 +90,9 @@ public static class Scenes
             videos.available = new Color32(0, 200, 0, 255);
             videos.active = new Color32(0, 120, 255, 255);
             videos.unavailable = dim;
+            Wire(videos.buttonRewardEnergy.gameObject, videos.EnergyRewardVideo);
+            Wire(videos.buttonRewardExp.gameObject, videos.ExpBonusRewardVideo);
+            Wire(videos.buttonRewardDrop.gameObject, videos.DropBonusRewardVideo);
         });
 
         SagaSelection previous = null;
@@ -95,6 +108,7 @@ public static class Scenes
                 s.colorIsLocked = dim;
                 s.colorIsUnlocked = new Color32(255, 255, 255, 255);
                 s.colorIsCompleted = highlight;
+                Wire(s.gameObject, () => s.SelectSaga(s.gameObject));
             });
 
         Customization();
@@ -103,9 +117,22 @@ public static class Scenes
         {
             settings.selectedColor = highlight;
             settings.unselectedColor = dim;
+            settings.volumeControl.onValueChanged.AddListener(value => settings.SetVolume());
+            Wire(settings.iconLow.gameObject, () => settings.SetQuality(0));
+            Wire(settings.iconMedium.gameObject, () => settings.SetQuality(1));
+            Wire(settings.iconHigh.gameObject, () => settings.SetQuality(2));
         });
-        Make<GooglePlayServicesController>("PlayGames");
-        Make<ScreenshotShare>("Share");
+        Make<GooglePlayServicesController>("PlayGames", playGames =>
+        {
+            Wire(playGames.buttonLogin, playGames.GPGLogin);
+            Wire(Part("Button-Leaderboards", playGames.transform), playGames.ShowLeaderboardsUI);
+            Wire(Part("Button-Achievements", playGames.transform), playGames.ShowAchievementUI);
+        });
+        Make<ScreenshotShare>("Share", share =>
+        {
+            Wire(Part("Button-ShareScreenshot", share.transform), share.ShareScreenshotWithText);
+            Wire(Part("Button-ShareGame", share.transform), share.ShareGame);
+        });
         Make<WelleNexNewsController>("News", news =>
         {
             Part<Text>("News Title", news.newsPanel.transform).text = "News";
@@ -118,7 +145,8 @@ public static class Scenes
     /// <summary>
     /// The customization screen: its tabs, the stat rows, an ability row for each attack prefab in its
     /// slot and the tree of the character's forms. The canvas wakes them together, since each looks
-    /// the others up.
+    /// the others up. A row's buttons are in the panel that its script shows when they can be pressed;
+    /// a locked row's button opens the hint window.
     /// </summary>
     static void Customization()
     {
@@ -131,7 +159,14 @@ public static class Scenes
             c.buttonUnactiveColor = dim;
             c.panels = tabs.Select(tab => Part<Transform>("Panel-" + tab, c.transform).gameObject).ToArray();
             c.panelButtons = tabs.Select(tab => Part<Button>("Tab-" + tab, c.transform)).ToArray();
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                GameObject panel = c.panels[i];
+                Button tab = c.panelButtons[i];
+                Wire(tab.gameObject, () => c.OpenPanel(panel), () => c.ActivateButton(tab));
+            }
         }, canvas.transform);
+        var hintWindow = Resources.Load("UI/UI-HintWindow") as GameObject;
         Transform Panel(string tab) => ui.panels[Array.IndexOf(tabs, tab)].transform;
 
         foreach (var (stat, level) in new[] { ("Base Power Level", 1), ("Full Power Level", 1), ("Luck", 2), ("Speed", 2) })
@@ -147,6 +182,9 @@ public static class Scenes
                 s._colorUnlocked = new Color32(255, 255, 255, 255);
                 s.activeStar = highlight;
                 s.unactiveStar = dim;
+                foreach (Component part in new Component[] { s.ButtonAdd, s.ButtonRemove, s.notEnoughPP.transform }) part.transform.parent = s.unlocked.transform;
+                Wire(s.ButtonAdd.gameObject, s.AddLevel, ui.CalculateStatUpgrades);
+                Wire(s.ButtonRemove.gameObject, s.RemoveLevel, ui.CalculateStatUpgrades);
             }, Panel("StatUpgrades"), "StatUpgrade");
 
         foreach (string folder in new[] { "PhysicalAttacks/Player", "EnergyAttacks/Player" })
@@ -162,6 +200,16 @@ public static class Scenes
                     a.requiredLevelToUnlock = level;
                     a._lockedColor = dim;
                     a.panels[0].AddComponent<Image>();
+                    // 0 equip, 1 equiped, 2 unequip, 3 not enough PP.
+                    string[] buttons = { "Equip", "Equiped", "Unequip", "Not Enough PP" };
+                    for (int i = 0; i < buttons.Length; i++)
+                    {
+                        a.buttons[i].name = attack + " " + buttons[i];
+                        a.buttons[i].transform.parent = a.panels[1].transform;
+                    }
+                    Wire(a.buttons[0], a.Equip);
+                    Wire(a.buttons[2], a.Unequip);
+                    Wire(Part(attack + " Hint", a.panels[0].transform), () => a.UpenHint(hintWindow));
                 }, Panel("Abilities"));
             }
 
@@ -181,6 +229,12 @@ public static class Scenes
                 t._lockedColor = dim;
                 t.children = tree.Where(child => child.transformationLevel == level + 1).ToList();
                 t.panelLocked.AddComponent<Image>();
+                t.panelLocked.transform.parent = t.panelUnlocked.transform.parent = t.panelUpgrade.transform;
+                foreach (GameObject button in new[] { t.buttonEquip, t.buttonUnequip, t.buttonEquiped, t.buttonNotEnoughPP })
+                    button.transform.parent = t.panelUnlocked.transform;
+                Wire(t.buttonEquip, t.Equip);
+                Wire(t.buttonUnequip, t.Unequip);
+                Wire(Part(form + " Hint", t.panelLocked.transform), () => t.UpenHint(hintWindow));
             }, group));
         }
         canvas.SetActive(true);
@@ -189,12 +243,13 @@ public static class Scenes
     /// <summary>The stored saga's challenge list, the button to the next saga, and the way back to the menu.</summary>
     static void ModeSelection()
     {
-        Make<UIController>("UIController");
+        var ui = Make<UIController>("UIController", u => Wire(Part("Button-Back", u.transform), () => u.LoadLevel("MainMenu")));
         string saga = DataManager.GetSaga();
         var list = Make<ChallengeListSavePosition>(saga, l =>
         {
             l.sagaName = saga;
             l.thisScrollRect = l.gameObject.AddComponent<ScrollRect>();
+            l.thisScrollRect.onValueChanged.AddListener(position => l.SavePosition());
         });
 
         // One button a challenge, named as its resource; side challenges hang under their main one.
@@ -209,6 +264,7 @@ public static class Scenes
                 select.completedChallengeColor = new Color(1, 0.8f, 0);
                 select.uncompletedChallengeColor = Color.white;
                 select.challangeInfoPanel = Resources.Load("UI/UI-ChallengeInfoPanel") as GameObject;
+                Wire(select.button.gameObject, select.OpenInfoWindow);
             }, list.transform);
         }
 
@@ -220,6 +276,7 @@ public static class Scenes
                 next.buttonNextSaga.name = sagas[index + 1].name;
                 next.buttonNextSaga.AddComponent<Text>().text = "Next Saga";
                 objects[sagas[index + 1].name] = next.buttonNextSaga;
+                Wire(next.buttonNextSaga, () => next.SetSaga(next.buttonNextSaga), () => ui.LoadLevel("ModeSelection"));
             });
     }
 
@@ -233,7 +290,8 @@ public static class Scenes
     /// <summary>
     /// A scene object with the component T. Its empty UI and object fields get parts of their own,
     /// children named "&lt;name&gt; &lt;field&gt;" (five for an array); <paramref name="init"/> sets the rest of
-    /// what the inspector holds; then it is activated, so that it wakes with its fields set, as in a scene.
+    /// what the inspector holds (parts it replaces are removed); then it is activated, so that it
+    /// wakes with its fields set, as in a scene.
     /// </summary>
     public static T Make<T>(string name, Action<T> init = null, Transform parent = null, string tag = "Untagged") where T : Component
     {
@@ -242,6 +300,7 @@ public static class Scenes
         go.transform.parent = parent;
         objects[name] = go;
         T component = go.AddComponent<T>();
+        var filled = new List<(FieldInfo field, object value)>();
         foreach (var field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
             Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
@@ -253,13 +312,27 @@ public static class Scenes
                 for (int i = 0; i < array.Length; i++) array.SetValue(Part(type, name + " " + field.Name + i, go.transform), i);
                 field.SetValue(component, array);
             }
+            filled.Add((field, field.GetValue(component)));
         }
         init?.Invoke(component);
+        // The parts of a field that init set otherwise are not in the scene.
+        foreach (var (field, value) in filled.Where(f => f.field.GetValue(component) != f.value))
+            foreach (object part in value as Array ?? new[] { value })
+                UnityEngine.Object.DestroyImmediate(part is Component c ? c.gameObject : (GameObject)part);
         go.SetActive(true);
         return component;
     }
 
     static T Part<T>(string name, Transform parent) where T : Component => (T)Part(typeof(T), name, parent);
+
+    static GameObject Part(string name, Transform parent) => Part<Transform>(name, parent).gameObject;
+
+    /// <summary>The object's button (added where it has none), whose On Click runs the calls in turn.</summary>
+    static void Wire(GameObject go, params UnityAction[] calls)
+    {
+        Button button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+        foreach (UnityAction call in calls) button.onClick.AddListener(call);
+    }
 
     /// <summary>A part of a scene object: a child with the component (a GameObject alone for GameObject); a button has an outline.</summary>
     static object Part(Type type, string name, Transform parent)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The battle stage, on the object tagged GameController. It loads the current challenge, spawns
@@ -39,6 +40,12 @@ public class StageController : MonoBehaviour
         UI_PlayerInputInstance = Instantiate(Resources.Load("UI/UI-PlayerInput")) as GameObject;
 
         DataManager.InitMovesList();
+        // The moves list shown on the first play pauses the stage; its close button resumes it.
+        GameObject movesList = GameObject.Find("UI-MovesList(Clone)");
+        if (movesList != null)
+        {
+            movesList.GetComponentsInChildren<Button>()[0].onClick.AddListener(() => ResumeGame(movesList));
+        }
     }
 
     void Update()

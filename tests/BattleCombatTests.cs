@@ -111,14 +111,10 @@ public class BattleCombatTests
         Place(enemy, 4.5f, -1);
         long health = enemy.characterStats.curHealth;
 
-        // The clips as the host plays them.
         CrossPlatformInputManager.SetButtonDown("Attack");
-        for (int i = 0; i < 20; i++)
-        {
-            Program.PlayClips();
-            Stage.Frames();
-            CrossPlatformInputManager.SetButtonUp("Attack");
-        }
+        Stage.Played(1);
+        CrossPlatformInputManager.SetButtonUp("Attack");
+        Stage.Played(20);
         Assert.True(enemy.characterStats.curHealth < health);
         Assert.True(player.transform.position.x < enemy.transform.position.x);
         Assert.Null(Engine.lastException);

@@ -23,7 +23,7 @@ public class BattleFlowTests
         Assert.Contains("Wave 1", Stage.Texts());
         Assert.Equal(2, stage.enemyCount);
 
-        stage.ResumeGame(movesList);
+        Assert.True(Stage.Press("Button-Close"));
         Stage.Frames();
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(Spawned("UI-MovesList"));
@@ -50,6 +50,19 @@ public class BattleFlowTests
         Assert.True(DataManager.IsItemUnlocked("Rush - Dash Punch"));
         Assert.Equal(1, GameObject.FindWithTag("AdsController").GetComponent<AdsController>().AdTurn());
         Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
+    public void TheMenuButtonLeavesAPausedStageWithTheMenuMusicAndTheNextStageRuns()
+    {
+        Stage.Fresh();
+        Open(movesListSeen: false);
+        Menu.Kept<GameMusicController>("GameMusic").PlayBattleMusic();
+        Assert.Equal(0f, Time.timeScale);
+
+        Assert.Equal("MainMenu", Menu.Loaded(() => Stage.Press("Button-Menu")));
+        Assert.Equal("Menu Theme", Menu.Kept<AudioSource>("GameMusic").clip.name);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]

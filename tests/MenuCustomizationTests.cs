@@ -36,6 +36,42 @@ public class MenuCustomizationTests
     }
 
     [Fact]
+    public void OnlyTheButtonsThatARowShowsCanBePressedAndABoughtStatCountsAtOnce()
+    {
+        Menu.Start();
+        DataManager.SetStat(DataManager.level, 3);
+        Menu.SetPP(4);
+        Menu.Tab("Abilities");
+        var ui = Stage.Get<UICharacterCustomization>("CustomizationController");
+
+        Assert.False(Stage.Press("Rush - Dash Punch Equip"));
+        Assert.False(Stage.Press("Combo - Double Strike Unequip"));
+        Assert.True(Stage.Press("Rush - Dash Punch Hint"));
+        Stage.Frames(1);
+        Assert.Contains("Reach level 5", Stage.Texts());
+        Assert.True(Stage.Press("Button-Close"));
+        Stage.Frames(1);
+        Assert.DoesNotContain("Reach level 5", Stage.Texts());
+
+        Assert.True(Stage.Press("Tab-Transformations"));
+        Stage.Frames(1);
+        Assert.Equal(ui.buttonActiveColor, (Color32)ui.panelButtons[3].colors.normalColor);
+        Assert.False(Stage.Press("2 - Blaze Form buttonEquip"));
+        Assert.True(Stage.Press("1 - Ember Form buttonEquip"));
+        Stage.Frames(1);
+        Assert.False(Stage.Press("2 - Blaze Form buttonEquip"));
+
+        Menu.Tab("StatUpgrades");
+        Assert.True(Stage.Press("Base Power Level ButtonAdd"));
+        Stage.Frames(1);
+        Assert.Equal(1f, DataManager.GetStat(DataManager.basePowerLevelUpgrade));
+        Assert.Equal("39", ui.textBasePowerLevelStatus.text); // level 3 x 10 x (1 + 1 x 0.3)
+        Assert.Equal(0f, Menu.PP);
+        Assert.False(Stage.Press("Full Power Level ButtonAdd"));
+        Assert.Null(Engine.lastException);
+    }
+
+    [Fact]
     public void AStatNeedsEnoughPPAndNeverPassesLevelFive()
     {
         Menu.Start();

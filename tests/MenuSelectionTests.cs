@@ -53,8 +53,10 @@ public class MenuSelectionTests
         Menu.ChallengeList();
         next = Stage.Get<NextSagaSelect>("NextSaga");
         Assert.True(next.buttonNextSaga.activeSelf);
-        next.SetSaga(next.buttonNextSaga);
+        // One press stores the next saga and opens its list.
+        Assert.Equal("ModeSelection", Menu.Loaded(() => Stage.Press("Saga-2")));
         Assert.Equal("Saga-2", DataManager.GetSaga());
+        Assert.Equal("Saga-2", Stage.Get<ChallengeListSavePosition>("Saga-2").sagaName);
 
         Stage.Load("MainMenu");
         first = Stage.Get<SagaSelection>("Saga-1");
@@ -110,8 +112,10 @@ public class MenuSelectionTests
         Assert.True(DataManager.IsMainChallenge());
         Assert.Equal("Challenge-2", DataManager.GetCurrentChallengeLevel());
 
-        panel.HidePanel();
-        Stage.Frames(1);
+        // The close button starts the closing clip, which ends in HidePanel.
+        Assert.True(Stage.Press("Button-Close"));
+        Stage.Played(10);
+        Assert.Empty(Object.FindObjectsOfType<UIChallengeInfoPanel>());
         side.OpenInfoWindow();
         panel = Menu.Panel();
         Assert.Equal(new[] { "Stage-Wasteland", "1", "- No reward" },

@@ -40,6 +40,24 @@ public static class Stage
 
     public static void Frames(int count = 1) => Engine.RunFrames(count);
 
+    /// <summary>Frames as the host runs them, the clips' events sent as it plays them.</summary>
+    public static void Played(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Program.PlayClips();
+            Engine.RunFrame();
+        }
+    }
+
+    /// <summary>Presses a button as a touch does, if one of that name is shown; false where none is.</summary>
+    public static bool Press(string name)
+    {
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable);
+        button?.onClick.Invoke();
+        return button is not null;
+    }
+
     /// <summary>The texts of the active UI, as the screen shows them.</summary>
     public static string[] Texts() => UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled).Select(t => t.text).ToArray();
 }
