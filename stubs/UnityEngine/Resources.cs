@@ -8,6 +8,7 @@
 // object of fields, { "res": "path" } for another resource (art such as clips and sprites becomes a
 // blank placeholder named after the path) or { "ref": "Child/Grandchild" } for an object inside the
 // same prefab ("" is its root), given as the GameObject, Transform or component the field needs.
+// A button's On Click is { "calls": [ { "target": { "ref": ... }, "method": "Name", "argument": "..." } ] }.
 using System;
 using System.Collections;
 using System.Collections.Generic;
