@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Scenes
 {
-    /// <summary>The objects the scene building made, by name, active or not, as a button's On Click references them.</summary>
+    /// <summary>The objects the scene building made, by name, active or not.</summary>
     public static readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
 
     /// <summary>The colours the inspector gives a locked or unselected element and a chosen one.</summary>
