@@ -138,7 +138,7 @@ public static class Program
     static void Print(Text text, string value) => Console.WriteLine("  " + text.name + ": " + value.Replace("\n", " "));
 
     /// <summary>The buttons that a touch can press: active in the hierarchy, enabled and interactable.</summary>
-    static IEnumerable<Button> ButtonsShown() => UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable);
+    public static IEnumerable<Button> ButtonsShown() => UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.interactable);
 
     static IEnumerable<Text> OnScreen() => UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.text != "");
 

@@ -49,11 +49,11 @@ static class Menu
 
     public static GameObject Hint => Resources.Load("UI/UI-HintWindow") as GameObject;
 
-    /// <summary>After a frame of the menu (the screen opens on its first tab), another tab opened as its button does, and a frame.</summary>
+    /// <summary>After a frame of the menu (the screen opens on its first tab), another tab opened by its button, and a frame.</summary>
     public static void Tab(string tab)
     {
         Stage.Frames(1);
-        Stage.Get<UICharacterCustomization>("CustomizationController").OpenPanel(Scenes.objects["Panel-" + tab]);
+        Stage.Press("Tab-" + tab);
         Stage.Frames(1);
     }
 }

@@ -50,10 +50,10 @@ public static class Stage
         }
     }
 
-    /// <summary>Presses a button as a touch does, if one of that name is shown; false where none is.</summary>
+    /// <summary>Presses a button as the host's tap does, if one of that name is shown; false where none is.</summary>
     public static bool Press(string name)
     {
-        Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.enabled && b.interactable);
+        Button button = Program.ButtonsShown().FirstOrDefault(b => b.name == name);
         button?.onClick.Invoke();
         return button is not null;
     }
