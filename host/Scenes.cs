@@ -37,18 +37,20 @@ public static class Scenes
         else if (sceneName == "ModeSelection") ModeSelection();
         else
         {
-            new GameObject("GameController") { tag = "GameController" }.AddComponent<StageController>();
+            var stage = new GameObject("GameController") { tag = "GameController" }.AddComponent<StageController>();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.AddComponent<CameraController>();
             new GameObject("Audio Listener") { tag = "AudioListner" };
-            // The stage's buttons: a video for a retry or for the next challenge, and back to the menu
-            // with its music. The ads and the music are the objects kept from the menu.
+            // The stage's buttons: a video for a retry or for the next challenge, hidden until the stage
+            // ends, and back to the menu with its music. The ads and the music are the objects kept from the menu.
             AdsController Ads() => GameObject.FindWithTag("AdsController").GetComponent<AdsController>();
             Make<UIController>("UIController", ui =>
             {
-                Wire(Part("Button-Retry", ui.transform), () => Ads().SetRewardType(DataManager.rewardRetry), () => Ads().ShowRewardVideo());
-                Wire(Part("Button-NextChallenge", ui.transform), () => Ads().SetRewardType(DataManager.rewardNextChallenge), () => Ads().ShowRewardVideo());
+                Wire(stage.buttonRetry = Part("Button-Retry", ui.transform), () => Ads().SetRewardType(DataManager.rewardRetry), () => Ads().ShowRewardVideo());
+                Wire(stage.buttonNextChallenge = Part("Button-NextChallenge", ui.transform), () => Ads().SetRewardType(DataManager.rewardNextChallenge), () => Ads().ShowRewardVideo());
+                stage.buttonRetry.SetActive(false);
+                stage.buttonNextChallenge.SetActive(false);
                 Wire(Part("Button-Menu", ui.transform), () => GameObject.FindWithTag("GameMusic").GetComponent<GameMusicController>().PlayMenuMusic(),
                     () => ui.LoadLevel("MainMenu"));
             });

@@ -22,6 +22,9 @@ public class StageController : MonoBehaviour
 
     public int enemyCount;
     public GameObject UI_PlayerInputInstance;
+    // The end-of-stage videos, hidden while the battle runs.
+    public GameObject buttonRetry;
+    public GameObject buttonNextChallenge;
 
     Challenge challenge;
     int currentWave;
@@ -101,12 +104,15 @@ public class StageController : MonoBehaviour
     }
 
     /// <summary>
-    /// The end of a battle, won or lost, counts an ad turn and shows an interstitial when one is due.
+    /// The end of a battle, won or lost, offers a retry, and after a win the next challenge where the
+    /// data holds one. It counts an ad turn and shows an interstitial when one is due.
     /// </summary>
     void EndStage(string text)
     {
         stageEnded = true;
         BattleText.TriggerScreenText(text, 60);
+        buttonRetry.SetActive(true);
+        buttonNextChallenge.SetActive(!gameOver && Resources.Load("Challenges/" + UIController.NextChallengeName()) != null);
 
         AdsController adsController = GameObject.FindWithTag("AdsController").GetComponent<AdsController>();
         adsController.GetAds();

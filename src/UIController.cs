@@ -44,7 +44,7 @@ public class UIController : MonoBehaviour
     {
         bool isMain = DataManager.IsMainChallenge();
         int index = DataManager.GetChallengeIndex(), sideIndex = DataManager.GetSideChallengeIndex();
-        string levelName = isMain ? "Challenge-" + (index + 1) : "Challenge-" + index + "-" + (sideIndex + 1);
+        string levelName = NextChallengeName();
         GameObject next = Resources.Load("Challenges/" + levelName) as GameObject;
         if (next == null)
         {
@@ -64,5 +64,12 @@ public class UIController : MonoBehaviour
         DataManager.SetCurrentChallengeLevel(levelName);
         DataManager.SetCurrentChallengeScene(challenge.sceneName);
         LoadLevel(challenge.sceneName);
+    }
+
+    /// <summary>The name of the challenge after the current one of the same kind; the data may not hold it.</summary>
+    public static string NextChallengeName()
+    {
+        int index = DataManager.GetChallengeIndex();
+        return DataManager.IsMainChallenge() ? "Challenge-" + (index + 1) : "Challenge-" + index + "-" + (DataManager.GetSideChallengeIndex() + 1);
     }
 }

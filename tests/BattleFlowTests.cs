@@ -66,6 +66,37 @@ public class BattleFlowTests
     }
 
     [Fact]
+    public void TheStageOffersARetryOnceItEndsAndTheNextChallengeOnlyAfterAWinThatHasOne()
+    {
+        string[] ButtonsShown() => Program.ButtonsShown().Select(b => b.name).Where(n => n.StartsWith("Button-")).OrderBy(n => n).ToArray();
+        Stage.Fresh();
+        // The info panel's start stores the scene that a retry loads.
+        Open(setup: () => DataManager.SetCurrentChallengeScene("Stage-Wasteland"));
+        Assert.Equal(new[] { "Button-Menu" }, ButtonsShown());
+        Player.characterStats.curHealth = 0;
+        Stage.Frames(2);
+        Assert.Equal(new[] { "Button-Menu", "Button-Retry" }, ButtonsShown());
+        Assert.Equal("Stage-Wasteland", Menu.Loaded(() => Stage.Press("Button-Retry")));
+
+        Stage.Frames(2);
+        Enemy().characterStats.curHealth = 0;
+        Stage.Frames(3);
+        Assert.Equal(new[] { "Button-Menu", "Button-NextChallenge", "Button-Retry" }, ButtonsShown());
+        Assert.Equal("Stage-Plains", Menu.Loaded(() => Stage.Press("Button-NextChallenge")));
+
+        // Challenge-2 is the last in the data.
+        Stage.Frames(2);
+        for (int i = 0; i < 300 && Object.FindObjectsOfType<EnemyAI>().Any(); i++)
+        {
+            foreach (EnemyAI enemy in Object.FindObjectsOfType<EnemyAI>()) enemy.GetComponent<CharacterActions>().characterStats.curHealth = 0;
+            Stage.Frames();
+        }
+        Stage.Frames();
+        Assert.True(DataManager.IsChallengeComplete("Challenge-2"));
+        Assert.Equal(new[] { "Button-Menu", "Button-Retry" }, ButtonsShown());
+    }
+
+    [Fact]
     public void PlayerDeathEndsTheStageInGameOverAndStopsTheControls()
     {
         Stage.Fresh();
