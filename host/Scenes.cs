@@ -254,10 +254,14 @@ public static class Scenes
             l.thisScrollRect.onValueChanged.AddListener(position => l.SavePosition());
         });
 
-        // One button a challenge, named as its resource; side challenges hang under their main one.
+        // One button a challenge, named as its resource; side challenges hang under their main one. The
+        // saga's list holds the main challenges after the previous saga's last one, up to its own last one.
+        int index = Array.FindIndex(sagas, s => s.name == saga);
         foreach (string challenge in Prefabs("Challenges").OrderBy(n => n.Length))
         {
             string[] numbers = challenge.Split('-');
+            int main = int.Parse(numbers[1]);
+            if (main > sagas[index].lastChallenge || index > 0 && main <= sagas[index - 1].lastChallenge) continue;
             Make<ChallengeSelect>(challenge, select =>
             {
                 select.challengeIndex = int.Parse(numbers.Last());
@@ -270,7 +274,6 @@ public static class Scenes
             }, list.transform);
         }
 
-        int index = Array.FindIndex(sagas, s => s.name == saga);
         if (index >= 0 && index + 1 < sagas.Length)
             Make<NextSagaSelect>("NextSaga", next =>
             {

@@ -73,26 +73,32 @@ public class MenuSelectionTests
         Menu.Start();
         Menu.ChallengeList();
         var list = Stage.Get<ChallengeListSavePosition>("Saga-1");
-        Assert.True(Menu.Challenge("Challenge-2").iconLocked.activeSelf);
-        Assert.False(Menu.Challenge("Challenge-2").text_challengeNumber.gameObject.activeSelf);
         Assert.False(Menu.Challenge("Challenge-1-1").button.gameObject.activeSelf);
         Assert.Equal(new Vector2(0, 0.5f), list.thisScrollRect.normalizedPosition);
         list.thisScrollRect.normalizedPosition = new Vector2(0, 0.2f);
         list.SavePosition();
+        Menu.ChallengeList("Saga-2");
+        Assert.True(Menu.Challenge("Challenge-2").iconLocked.activeSelf);
+        Assert.False(Menu.Challenge("Challenge-2").text_challengeNumber.gameObject.activeSelf);
 
         DataManager.SetChallengeProgress(2);
         DataManager.TriggerLevelComplete("Challenge-1");
         Menu.ChallengeList();
-        ChallengeSelect done = Menu.Challenge("Challenge-1"), open = Menu.Challenge("Challenge-2");
+        ChallengeSelect done = Menu.Challenge("Challenge-1");
 
         Assert.Equal(done.completedChallengeColor, done.text_challengeNumber.color);
         Assert.Equal(done.completedChallengeColor, done.button.GetComponent<Outline>().effectColor);
+        Assert.True(Menu.Challenge("Challenge-1-1").button.gameObject.activeSelf);
+        Assert.Equal(new[] { "1", "1 - 1", "Next Saga" }, Stage.Texts());
+        Assert.Equal(new Vector2(0, 0.2f), Stage.Get<ChallengeListSavePosition>("Saga-1").thisScrollRect.normalizedPosition);
+
+        // Each saga's list holds its own challenges.
+        Menu.ChallengeList("Saga-2");
+        ChallengeSelect open = Menu.Challenge("Challenge-2");
         Assert.Equal(open.uncompletedChallengeColor, open.text_challengeNumber.color);
         Assert.NotEqual(open.completedChallengeColor, open.uncompletedChallengeColor);
         Assert.False(open.iconLocked.activeSelf);
-        Assert.True(Menu.Challenge("Challenge-1-1").button.gameObject.activeSelf);
-        Assert.Equal(new[] { "1", "2", "1 - 1", "Next Saga" }, Stage.Texts());
-        Assert.Equal(new Vector2(0, 0.2f), Stage.Get<ChallengeListSavePosition>("Saga-1").thisScrollRect.normalizedPosition);
+        Assert.Equal(new[] { "2" }, Stage.Texts());
     }
 
     [Fact]
@@ -102,28 +108,28 @@ public class MenuSelectionTests
         DataManager.SetChallengeProgress(2);
         DataManager.TriggerLevelComplete("Challenge-1");
         Menu.ChallengeList();
-        ChallengeSelect main = Menu.Challenge("Challenge-2"), side = Menu.Challenge("Challenge-1-1");
-
-        main.OpenInfoWindow();
+        Menu.Challenge("Challenge-1-1").OpenInfoWindow();
         var panel = Menu.Panel();
-        Assert.Equal(new[] { "Stage-Plains", "2", "Rush - Dash Punch" },
-            new[] { panel.status_location.text, panel.status_waves.text, panel.status_reward.text });
-        Assert.Equal(2, DataManager.GetChallengeIndex());
-        Assert.True(DataManager.IsMainChallenge());
-        Assert.Equal("Challenge-2", DataManager.GetCurrentChallengeLevel());
-
-        // The close button starts the closing clip, which ends in HidePanel.
-        Assert.True(Stage.Press("Button-Close"));
-        Stage.Played(10);
-        Assert.Empty(Object.FindObjectsOfType<UIChallengeInfoPanel>());
-        side.OpenInfoWindow();
-        panel = Menu.Panel();
         Assert.Equal(new[] { "Stage-Wasteland", "1", "- No reward" },
             new[] { panel.status_location.text, panel.status_waves.text, panel.status_reward.text });
         Assert.Equal(1, DataManager.GetChallengeIndex());
         Assert.Equal(1, DataManager.GetSideChallengeIndex());
         Assert.False(DataManager.IsMainChallenge());
         Assert.Equal("Challenge-1-1", DataManager.GetCurrentChallengeLevel());
+
+        // The close button starts the closing clip, which ends in HidePanel.
+        Assert.True(Stage.Press("Button-Close"));
+        Stage.Played(10);
+        Assert.Empty(Object.FindObjectsOfType<UIChallengeInfoPanel>());
+        Menu.ChallengeList("Saga-2");
+        ChallengeSelect main = Menu.Challenge("Challenge-2");
+        main.OpenInfoWindow();
+        panel = Menu.Panel();
+        Assert.Equal(new[] { "Stage-Plains", "2", "Rush - Dash Punch" },
+            new[] { panel.status_location.text, panel.status_waves.text, panel.status_reward.text });
+        Assert.Equal(2, DataManager.GetChallengeIndex());
+        Assert.True(DataManager.IsMainChallenge());
+        Assert.Equal("Challenge-2", DataManager.GetCurrentChallengeLevel());
 
         panel.HidePanel();
         Stage.Frames(1);
@@ -137,9 +143,9 @@ public class MenuSelectionTests
     {
         Menu.Start();
         Menu.ChallengeList();
-
-        Menu.Challenge("Challenge-2").OpenInfoWindow();
         Menu.Challenge("Challenge-1-1").OpenInfoWindow();
+        Menu.ChallengeList("Saga-2");
+        Menu.Challenge("Challenge-2").OpenInfoWindow();
 
         Assert.Empty(Object.FindObjectsOfType<UIChallengeInfoPanel>());
         Assert.Equal("", DataManager.GetCurrentChallengeLevel());
