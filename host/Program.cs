@@ -74,6 +74,7 @@ public static class Program
                 else button.onClick.Invoke();
                 return button is null ? 0 : 1;
             case "drag" when words.Length == 3 && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float value):
+                value = Mathf.Clamp01(value);
                 Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>().FirstOrDefault(b => b.name == arg && b.enabled && b.interactable);
                 ScrollRect list = UnityEngine.Object.FindObjectsOfType<ScrollRect>().FirstOrDefault(l => l.name == arg && l.enabled);
                 if (slider is not null)
