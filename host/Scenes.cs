@@ -274,7 +274,7 @@ public static class Scenes
             }, list.transform);
         }
 
-        if (index >= 0 && index + 1 < sagas.Length)
+        if (index + 1 < sagas.Length)
             Make<NextSagaSelect>("NextSaga", next =>
             {
                 next.lastChallenge = objects["Challenge-" + sagas[index].lastChallenge].GetComponent<ChallengeSelect>();
