@@ -92,9 +92,6 @@ public class CameraController : MonoBehaviour {
 
                 // Targetting Indicator
                 targetIndicatorPosition = target.position + (Vector3.up * (target.localScale.y * .6f));
-                // Re-enabled after the distance branch, so the indicator stays on even when the
-                // target is beyond followDistance.
-                targetIndicator.SetActive(true);
 
 
 

@@ -114,6 +114,7 @@ public class BattleStatsTests
         Place(thug, 15, -1);
         Stage.Frames();
         Assert.NotNull(Spawned("Target-Direction-Indicator"));
+        Assert.Null(Spawned("Target-Indicator"));
         Assert.False(thug.characterStats.UI_StatsHub.activeSelf);
         Stage.Frames(300);
         Vector3 follow = new Vector3(player.transform.position.x, player.transform.position.y, -6);
