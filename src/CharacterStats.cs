@@ -283,9 +283,8 @@ public class CharacterStats : MonoBehaviour
 		BattleText.TriggerExpText ("+" + DataManager.ParseLongInteger ((long)value) + " exp", transform.position + (Vector3.up / 2f));
 		DataManager.SetStat (DataManager.currentExp, currentExp);
 
-		if (DataManager.GetStat (DataManager.level) < DataManager.levelCap)
-			while (currentExp >= expToLevelUp)
-				LevelUp ();
+		while (DataManager.GetStat (DataManager.level) < DataManager.levelCap && currentExp >= expToLevelUp)
+			LevelUp ();
 	}
 
 	void LevelUp ()

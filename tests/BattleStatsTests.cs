@@ -90,6 +90,12 @@ public class BattleStatsTests
         stats.AddExp(1000);
         Assert.Equal(3, stats.level);
         Assert.Equal(DataManager.levelCap, DataManager.GetStat(DataManager.level));
+
+        stats.level = DataManager.levelCap - 1;
+        DataManager.SetStat(DataManager.level, stats.level);
+        stats.AddExp(1e12f);
+        Assert.Equal(DataManager.levelCap, stats.level);
+        Assert.Equal(DataManager.levelCap, DataManager.GetStat(DataManager.level));
         Assert.Null(Engine.lastException);
     }
 
