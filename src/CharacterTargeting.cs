@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public class CharacterTargeting : MonoBehaviour
 {
-	public List<Transform> targets;
+	public List<Transform> targets = new List<Transform> ();
 	private Transform thisTransform;
 	private bool isPlayer;
 
@@ -22,7 +22,6 @@ public class CharacterTargeting : MonoBehaviour
 		}
 
 		thisTransform = transform;
-		targets = new List<Transform> ();
 
 		if (!isPlayer)
 		{
