@@ -771,6 +771,7 @@ public class EnemyAI : MonoBehaviour
     	if(!retreatStateStart)
     	{
     		actionTime = 0;
+            retreatTime = 3;
             ResetState();
 
             idleState = false;
@@ -800,7 +801,7 @@ public class EnemyAI : MonoBehaviour
         }
 
         retreatTime -= Time.deltaTime;
-        // Retreat ends after retreatTime (reset to 3 seconds) or once the enemy is outside
+        // Retreat ends after retreatTime (3 seconds from its start) or once the enemy is outside
         // awareDistance.
         if(retreatTime <= 0 || characterActions.TargetDistance() >= awareDistance)
         {

@@ -140,6 +140,11 @@ public class BattleFlowTests
         Assert.Same(thug.attacks.combo, thug.currentAttack);
         Assert.True(thug.attacking);
 
+        ai.retreatTime = 0; // as touching an obstacle leaves it
+        ai.retreatState = true;
+        Stage.Frames();
+        Assert.True(ai.retreatState);
+
         thug.characterStats.curHealth = 0;
         Stage.Frames();
         Assert.True(thug.dead);
