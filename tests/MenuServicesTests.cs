@@ -226,6 +226,7 @@ public class MenuServicesTests
 
         var share = Stage.Get<ScreenshotShare>("Share");
         share.ShareScreenshotWithText();
+        Stage.Frames();
 
         Assert.True(File.Exists(screenshot));
         Assert.Contains("android.net.Uri.parse(file://" + screenshot + ")", calls);
@@ -235,6 +236,7 @@ public class MenuServicesTests
 
         calls.Clear();
         share.ShareGame();
+        Stage.Frames();
         Assert.Contains(calls, c => c.Contains("EXTRA_TEXT") && c.Contains("id=" + Application.bundleIdentifier));
     }
 

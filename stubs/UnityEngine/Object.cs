@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine's object model (UnityEngine.Object, GameObject, Component,
-// Behaviour, MonoBehaviour and the inspector attributes). Plain own code written from the game's
-// calls: a destroyed object compares equal to null, components live in a list on their GameObject.
+// Behaviour, MonoBehaviour with its coroutines, WaitForEndOfFrame and the inspector attributes).
+// Plain own code written from the game's calls: a destroyed object compares equal to null,
+// components live in a list on their GameObject.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -128,7 +130,16 @@ namespace UnityEngine
         public bool isActiveAndEnabled => _enabled && !destroyed && gameObject.activeInHierarchy;
     }
 
-    public class MonoBehaviour : Behaviour { }
+    public class MonoBehaviour : Behaviour
+    {
+        /// <summary>Runs the routine to its first yield, then on at each frame's end: the scripts only wait for WaitForEndOfFrame.</summary>
+        public void StartCoroutine(IEnumerator routine)
+        {
+            if (routine.MoveNext()) Engine.AtEndOfFrame(() => StartCoroutine(routine));
+        }
+    }
+
+    public class WaitForEndOfFrame { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
