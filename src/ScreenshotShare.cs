@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 public class ScreenshotShare : MonoBehaviour
 {
@@ -14,10 +15,10 @@ public class ScreenshotShare : MonoBehaviour
         // the path is rebuilt here to match.
         string screenShotPath = Application.persistentDataPath + "/" + ScreenshotName;
 
-        // Every call overwrites the same screenshot.png.
+        // Every call overwrites the same screenshot.png, written at the frame's end.
         Application.CaptureScreenshot(ScreenshotName);
 
-        Share(text, "file://" + screenShotPath);
+        StartCoroutine(ShareAtEndOfFrame(text, "file://" + screenShotPath));
     }
 
     public void ShareGame()
@@ -28,7 +29,13 @@ public class ScreenshotShare : MonoBehaviour
 
         Application.CaptureScreenshot(ScreenshotName);
 
-        Share(text, "file://" + screenShotPath);
+        StartCoroutine(ShareAtEndOfFrame(text, "file://" + screenShotPath));
+    }
+
+    IEnumerator ShareAtEndOfFrame(string shareText, string imagePath)
+    {
+        yield return new WaitForEndOfFrame();
+        Share(shareText, imagePath);
     }
 
     /// <summary>

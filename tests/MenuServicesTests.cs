@@ -226,6 +226,7 @@ public class MenuServicesTests
 
         var share = Stage.Get<ScreenshotShare>("Share");
         share.ShareScreenshotWithText();
+        Assert.Empty(calls); // the capture is written at the frame's end, and the share waits for it
         Stage.Frames();
 
         Assert.True(File.Exists(screenshot));
