@@ -64,7 +64,7 @@ public class EnemyAI : MonoBehaviour
     
     private bool blockingStateStart;
     private bool blockingState;
-    private float blockTimer;
+    private float blockTimer = 0.5f;
     
     private bool triggerBlockAction;
     private bool triggerBlock;
@@ -701,7 +701,7 @@ public class EnemyAI : MonoBehaviour
                 }
             }
 
-            // A blocking episode lasts at most blockTimer (0.5 seconds after a reset) before state
+            // A blocking episode lasts at most blockTimer (0.5 seconds) before state
             // logic resumes.
             blockTimer -= Time.deltaTime;
             if(blockTimer <= 0)
