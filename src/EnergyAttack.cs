@@ -44,8 +44,8 @@ public class EnergyAttack : MonoBehaviour
 
         transform.rotation = Quaternion.LookRotation(direction);
 
-        // Registering with a targeted enemy lets that enemy's AI react by blocking; Explode
-        // unregisters it.
+        // Registering with a targeted enemy lets that enemy's AI react by blocking; Explode, or
+        // losing the pivot while charging, unregisters it.
         if(target != null && target.tag == "Enemy")
         {
             EnemyAI targetEnemy = target.GetComponent<EnemyAI>();
@@ -66,6 +66,7 @@ public class EnergyAttack : MonoBehaviour
             }
             else
             {
+                ClearEnemyProjectileList();
                 Destroy(gameObject);
             }
         }
