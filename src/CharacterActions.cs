@@ -1099,8 +1099,8 @@ public class CharacterActions : MonoBehaviour {
     #region power dash
 
     public void TriggerPowerDash() {
-        // The dash sound plays once per dash. The flag resets only when a dash is attempted with
-        // no energy left.
+        // The dash sound plays once per dash. The flag resets once the dash ends, or when a dash
+        // is attempted with no energy left.
         if (characterStats.curEnergy > 0f) {
 
             powerDashing = true;
@@ -1133,7 +1133,9 @@ public class CharacterActions : MonoBehaviour {
             blocking = false;
             attacking = false;
             blasting = false;
-        } 
+        } else {
+            triggerPowerDashSfx = false;
+        }
     }
 
     #endregion
