@@ -251,14 +251,13 @@ public class DataManager : MonoBehaviour
         return value;
     }
     /// <summary>
-    /// Random.Range(0,100) yields 0..99 and the test is inclusive, so chance 0 still succeeds 1 in
-    /// 100 and chance N succeeds (N+1) in 100.
+    /// Random.Range(0,100) yields 0..99, so chance N succeeds N in 100 and chance 0 never.
     /// </summary>
     public static bool BoolChance(int chance)
     {
         int number = UnityEngine.Random.Range(0, 100);
 
-        if (number <= chance)
+        if (number < chance)
         {
             return true;
         }
