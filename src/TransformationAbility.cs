@@ -55,9 +55,9 @@ public class TransformationAbility : MonoBehaviour {
 
         //set aura
         if(auraNormal != null){
-            // Alpha 125 of 255 is applied through the Color32 byte.
+            // Alpha 125 of 255, as the Color32 byte.
             byte _alpha = 125;
-			auraColor = new Color(auraNormal.startColor.r, auraNormal.startColor.g, auraNormal.startColor.b, _alpha);
+			auraColor = new Color(auraNormal.startColor.r, auraNormal.startColor.g, auraNormal.startColor.b, _alpha / 255f);
 			auraNormal.startColor = auraColor;
 		}else{
 			Debug.Log("Normal Aura Not Set On Skin Controller");
