@@ -31,6 +31,7 @@ public class EnergyAttack : MonoBehaviour
     public ParticleSystem[] childParticles;
     public GameObject explosion;
     public GameObject explosionSfx;
+    private bool exploded;
 
     void Start()
     {
@@ -179,6 +180,10 @@ public class EnergyAttack : MonoBehaviour
 
     private void Explode(Vector3 position)
     {
+        // Destroy waits for the frame's end, so a second hit or the timer in the same frame
+        // finds the blast already exploded.
+        if(exploded) return;
+        exploded = true;
         ClearEnemyProjectileList();
         Sfx.PlaySoundEffect(explosionSfx);
 
