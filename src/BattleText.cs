@@ -19,7 +19,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject fxPrefab = Resources.Load("UI/UI-FloatText") as GameObject;
 
-		GameObject battleTextPopUp = Instantiate (fxPrefab) as GameObject;
+		GameObject battleTextPopUp = Instantiate (fxPrefab);
 		// Offset half a unit toward the camera side so the text draws in front of the target.
 		battleTextPopUp.transform.position = position - Vector3.forward / 2;
 		battleTextPopUp.GetComponent<BattleText> ().popUp.text = text;
@@ -31,7 +31,7 @@ public class BattleText : MonoBehaviour
     {
         GameObject fxPrefab = Resources.Load("UI/UI-StageStatus") as GameObject;
 
-        GameObject battleTextPopUp = Instantiate(fxPrefab) as GameObject;
+        GameObject battleTextPopUp = Instantiate(fxPrefab);
         battleTextPopUp.GetComponent<BattleText>().popUp.text = text;
         battleTextPopUp.GetComponent<BattleText>().popUp.resizeTextMaxSize = textSize;
 
@@ -42,7 +42,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject fxPrefab = Resources.Load("UI/UI-FloatText") as GameObject;
 
-		GameObject battleTextPopUp = Instantiate (fxPrefab) as GameObject;
+		GameObject battleTextPopUp = Instantiate (fxPrefab);
 		battleTextPopUp.transform.position = position - Vector3.forward / 2;
 		battleTextPopUp.GetComponent<BattleText> ().popUp.text = text;
 		// Crit and Exp are Animator bool parameters the prefab must define.
@@ -56,7 +56,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject fxPrefab = Resources.Load("UI/UI-FloatText") as GameObject;
 
-		GameObject battleTextPopUp = Instantiate (fxPrefab) as GameObject;
+		GameObject battleTextPopUp = Instantiate (fxPrefab);
 		battleTextPopUp.transform.position = position - Vector3.forward / 2;
 		battleTextPopUp.GetComponent<BattleText> ().popUp.text = text;
 		battleTextPopUp.GetComponent<Animator> ().SetBool ("Exp", true);
@@ -72,7 +72,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject prefab = Resources.Load ("UI/UI-LevelUpPopUp") as GameObject;
 
-		GameObject popUp = Instantiate (prefab) as GameObject;
+		GameObject popUp = Instantiate (prefab);
 		popUp.GetComponent<UILevelUp> ().SetLevelText (_text);
 	}
 
@@ -80,7 +80,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject prefab = Resources.Load ("UI/UI-NextWavePopUp") as GameObject;
 
-		GameObject popUp = Instantiate (prefab) as GameObject;
+		GameObject popUp = Instantiate (prefab);
 		popUp.GetComponent<UILevelUp> ().SetLevelText (_text);
 	}
 
@@ -88,7 +88,7 @@ public class BattleText : MonoBehaviour
 	{
 		GameObject prefab = Resources.Load ("UI/UI-BonusPopUp") as GameObject;
 
-		GameObject popUp = Instantiate (prefab) as GameObject;
+		GameObject popUp = Instantiate (prefab);
 		popUp.GetComponent<UILevelUp> ().SetLevelText (_text);
 	}
 }

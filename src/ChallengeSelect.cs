@@ -112,7 +112,7 @@ public class ChallengeSelect : MonoBehaviour {
             
 
             //Open challenge info panel
-            GameObject panel = Instantiate(challangeInfoPanel) as GameObject;
+            GameObject panel = Instantiate(challangeInfoPanel);
             UIChallengeInfoPanel status = panel.GetComponent<UIChallengeInfoPanel>();
             status.AddChallenge(challenge);
             status.SetCost(1);

@@ -110,7 +110,7 @@ public class CharacterStats : MonoBehaviour
 			}
 			// Power-up rate scales with base over full power level, e.g. 200/400 halves the
 			// default; divides by fullPowerLevel, so it must be non-zero.
-			powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / (float)fullPowerLevel));
+			powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / fullPowerLevel));
 			UpdateHealth ();
 			// Runs after the stats are set so the base power level never exceeds the full one.
 			BasePowerLevelHandler ();
@@ -125,7 +125,7 @@ public class CharacterStats : MonoBehaviour
 			if (health < DataManager.minimumAlowedHealth)
 				health = DataManager.minimumAlowedHealth;
 			curHealth = health;
-			powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / (float)fullPowerLevel));
+			powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / fullPowerLevel));
 			BasePowerLevelHandler ();
 		}
 	}

@@ -234,12 +234,12 @@ public class EnemyAI : MonoBehaviour
             {
                 // Experience scales by enemy level over player level, e.g. expValue 100 from a
                 // level 5 enemy to a level 10 player gives 50.
-                float expGain = expValue * ((float)characterActions.characterStats.level / (float)characterActions.target.GetComponent<CharacterStats>().level);
+                float expGain = expValue * ((float)characterActions.characterStats.level / characterActions.target.GetComponent<CharacterStats>().level);
                 if(DataManager.IsItemUnlocked(DataManager.rewardExpBonus))
                 {
                     expGain *= DataManager.rewardExpBonusValue;
                 }
-                Debug.Log("exp quote: "+((float)characterActions.characterStats.currentPowerLevel / (float)characterActions.target.GetComponent<CharacterStats>().currentPowerLevel)+"\nPlayer cur plw: "+characterActions.target.GetComponent<CharacterStats>().currentPowerLevel +"\nEnemy cur plw: "+characterActions.characterStats.currentPowerLevel);
+                Debug.Log("exp quote: "+((float)characterActions.characterStats.currentPowerLevel / characterActions.target.GetComponent<CharacterStats>().currentPowerLevel)+"\nPlayer cur plw: "+characterActions.target.GetComponent<CharacterStats>().currentPowerLevel +"\nEnemy cur plw: "+characterActions.characterStats.currentPowerLevel);
                 characterActions.target.GetComponent<CharacterStats>().AddExp(expGain);
             }
 
@@ -249,7 +249,7 @@ public class EnemyAI : MonoBehaviour
                 bool powerPointDrop = characterActions.target.GetComponent<CharacterStats>().PowerPointDropTrigger();
                 if(powerPointDrop)
                 {
-                    GameObject pp = (GameObject)GameObject.Instantiate(rewardDrop.gameObject);
+                    GameObject pp = Instantiate(rewardDrop.gameObject);
                     pp.transform.position = transform.position;
                 }
             }
@@ -387,7 +387,7 @@ public class EnemyAI : MonoBehaviour
                 {
                     // A target that is powering up doubles the enemy's own power-up chance, e.g.
                     // 50 becomes 100.
-                    powerUp = DataManager.BoolChance((int) (powerUpChance * 2));
+                    powerUp = DataManager.BoolChance(powerUpChance * 2);
                 }
                 else
                 {

@@ -187,7 +187,7 @@ public class EnergyAttack : MonoBehaviour
         ClearEnemyProjectileList();
         Sfx.PlaySoundEffect(explosionSfx);
 
-        GameObject exploder = (GameObject) Instantiate(explosion);
+        GameObject exploder = Instantiate(explosion);
         exploder.transform.position = position;
         Destroy(exploder, exploder.GetComponent<ParticleSystem>().duration);
 

@@ -139,7 +139,7 @@ public class TransformationAbility : MonoBehaviour {
 	}
 
     public void TriggerTransformationEffect () {
-        GameObject _transformationEffect = Instantiate(transformationEffect) as GameObject;
+        GameObject _transformationEffect = Instantiate(transformationEffect);
         _transformationEffect.transform.position = transform.position + transform.up * 0.75f;
         // Assumes the effect prefab has a ParticleSystem on its root; it is destroyed after one
         // cycle.

@@ -102,7 +102,7 @@ public class UICharacterCustomization : MonoBehaviour
                 // Uses basePowerLevel before the display clamp below, so the ratio can exceed 1.
                 // For example, speed 10 with base 150 and full 300 gives 5. Because the division
                 // is in float, a full power level of 0 does not throw here.
-                powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / (float)fullPowerLevel));
+                powerUp = (int)(DataManager.defaultPowerUpSpeed * ((float)basePowerLevel / fullPowerLevel));
                 powerDash = DataManager.speed + (speed * DataManager.speedPowerDashUpgradeMultiplier);
                 criticalChance = (luck * DataManager.luckCriticalChanceMultiplier);
                 if (DataManager.IsItemUnlocked(DataManager.rewardPowerPointDropBonus))
