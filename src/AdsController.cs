@@ -207,8 +207,7 @@ public class AdsController : MonoBehaviour
     }
 
     public static void ResetAdTurn(){
-        int newAdTurnValue = 0;
-        PlayerPrefs.SetInt("AdTurn", newAdTurnValue);
+        PlayerPrefs.SetInt("AdTurn", 0);
     }
 
     public static void SetAdTurn(int value){

@@ -1168,11 +1168,10 @@ public class CharacterActions : MonoBehaviour {
             Collider[] hitColliders = Physics.OverlapSphere(teleportSpawn, 0.1f);
 
             if (hitColliders.Length > 0) {
-                teleportSpawn += target.transform.up * (distance + target.localScale.z); ;
+                teleportSpawn += target.transform.up * (distance + target.localScale.z);
             } 
 
             transform.position = teleportSpawn;
-            hitColliders = null;
 
             if (!forms[transformationLevel].retainEnergy) {
                 characterStats.curEnergy -= energyCost;

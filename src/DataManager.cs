@@ -122,7 +122,6 @@ public class DataManager : MonoBehaviour
         int _level = (int)GetStat(DataManager.level);
         int _experience = (int)GetStat(DataManager.currentExp);
         int _expRequired = (int)GetStat(DataManager.expToLevelUp);
-        int _powerPoints = (int) GetStat(DataManager.powerPointsPool);
 
         // powerPointsPool is deliberately not deleted; it is the source for the refund below.
         CryptoPlayerPrefs.DeleteKey(DataManager.level);
@@ -407,11 +406,7 @@ public class DataManager : MonoBehaviour
     /// </summary>
     public static void AddEnergy(int value)
     {
-        int timeCurrentValue = DataManager.GetGameEnergy();
-
-        timeCurrentValue += value;
-
-        DataManager.SetGameEnergy(timeCurrentValue);
+        DataManager.SetGameEnergy(DataManager.GetGameEnergy() + value);
     }
     /// <summary>
     /// Never drops below zero; a call at zero does nothing.
@@ -420,9 +415,7 @@ public class DataManager : MonoBehaviour
     {
         if(DataManager.GetGameEnergy() > 0)
         {
-            int timeCurrentValue = DataManager.GetGameEnergy();
-            timeCurrentValue -= 1;
-            DataManager.SetGameEnergy(timeCurrentValue);
+            DataManager.SetGameEnergy(DataManager.GetGameEnergy() - 1);
         }     
     }
     // Highscore 

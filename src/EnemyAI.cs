@@ -344,17 +344,10 @@ public class EnemyAI : MonoBehaviour
             ResetActionTime(2, 4);
         }
 
-        bool groundHeight = false;
-        if(characterActions.grounded)
-        {
-            groundHeight = true;
-        }
-
         // Once grounded, vertical facing is cleared so the enemy does not keep looking up or down.
-        if(groundHeight && characterActions.lastInputY != 0)
+        if(characterActions.grounded && characterActions.lastInputY != 0)
         {
             characterActions.lastInputY = 0;
-            groundHeight = false;
         }
 
         AvoidObstacles();

@@ -185,8 +185,7 @@ public class PlayerControls : MonoBehaviour {
                 if(characterActions.attacks.avoidAttack != null){
                     // Fill is cooldown progress over total, e.g. 1.5 of 3 s gives 0.5; a zero
                     // cooldown divides to infinity or NaN.
-                    float _teleportCooldown = characterActions.teleportAttackCooldown / characterActions.attacks.avoidAttack.cooldown;
-                    ui_PlayerInput.teleportCooldownIcon.fillAmount = _teleportCooldown;
+                    ui_PlayerInput.teleportCooldownIcon.fillAmount = characterActions.teleportAttackCooldown / characterActions.attacks.avoidAttack.cooldown;
                 }else{
                     ui_PlayerInput.teleportCooldownIcon.fillAmount = 0f;
                 }
@@ -208,8 +207,7 @@ public class PlayerControls : MonoBehaviour {
                         isRushAttackReady = true;
                     }
                     //icon cooldown fill amount
-                    float _icon_fillAmount = rushAttackCooldownTimer / characterActions.attacks.rushAttack.cooldown;
-                    ui_PlayerInput.rushCooldownIcon.fillAmount = _icon_fillAmount;
+                    ui_PlayerInput.rushCooldownIcon.fillAmount = rushAttackCooldownTimer / characterActions.attacks.rushAttack.cooldown;
                 }else{
                     ui_PlayerInput.iconAttack.sprite = ui_PlayerInput.comboAttackIcon;
                     ui_PlayerInput.UpdateButtonNormalColor(ui_PlayerInput.buttonAttack, ui_PlayerInput.defaultColor);
