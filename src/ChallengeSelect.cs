@@ -90,14 +90,14 @@ public class ChallengeSelect : MonoBehaviour {
             // Resource paths are "Challenges/Challenge-N" or "Challenges/Challenge-N-M"; a missing
             // prefab makes the load return null.
             if(isMainChallenge){
-                GameObject gameObject = Resources.Load("Challenges/Challenge-" + challengeIndex)as GameObject;
-                challenge = gameObject.GetComponent<Challenge>();
+                GameObject challengeObject = Resources.Load("Challenges/Challenge-" + challengeIndex)as GameObject;
+                challenge = challengeObject.GetComponent<Challenge>();
                 
                 //store challenge mission to load later on gameplay scene
                 DataManager.SetChallengeIndex(challengeIndex);
             }else{
-                GameObject gameObject = Resources.Load("Challenges/Challenge-" + mainParentIndex + "-" + challengeIndex)as GameObject;
-                challenge = gameObject.GetComponent<Challenge>();
+                GameObject challengeObject = Resources.Load("Challenges/Challenge-" + mainParentIndex + "-" + challengeIndex)as GameObject;
+                challenge = challengeObject.GetComponent<Challenge>();
                 
                 //store challenge mission to load later on gameplay scene
                 DataManager.SetChallengeIndex(mainParentIndex);
@@ -139,8 +139,6 @@ public class ChallengeSelect : MonoBehaviour {
 
             //store challenge levels refer
             DataManager.SetChallengeType(isMainChallenge);
-            // The local gameObject variables are scoped to the branches above, so this is the
-            // component's own object name.
             DataManager.SetCurrentChallengeLevel(gameObject.name);
         }
     }

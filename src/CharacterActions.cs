@@ -864,12 +864,12 @@ public class CharacterActions : MonoBehaviour {
             // The attacker-to-target power ratio is clamped to 0.5..1. For example, 3000 vs 1000
             // gives 1, and 200 vs 1000 gives 0.5. The result is not used in the damage formula
             // below.
-            var n = (float)characterStats.currentPowerLevel / targetStats.currentPowerLevel;
+            var powerLevelRatio = (float)characterStats.currentPowerLevel / targetStats.currentPowerLevel;
 
-            if (n > 1) {
-                n = 1;
-            } else if (n < 0.5f) {
-                n = 0.5f;
+            if (powerLevelRatio > 1) {
+                powerLevelRatio = 1;
+            } else if (powerLevelRatio < 0.5f) {
+                powerLevelRatio = 0.5f;
             }
 
             if (targetActions.blocking) {

@@ -239,14 +239,14 @@ public class DataManager : MonoBehaviour
         return string.Format("{0}", value).Replace(".", ",");
     }
     /// <summary>
-    /// The second argument acts as a scale factor, not a decimal count: (2.567, 100) truncates to
-    /// 2.56, while (2.567, 2) gives 2.5. Truncates toward zero rather than rounding.
+    /// The second argument is a scale factor: (2.567, 100) truncates to 2.56, while (2.567, 2)
+    /// gives 2.5. Truncates toward zero rather than rounding.
     /// </summary>
-    public static float RoundToDecimal(float value, int numberOfDecimals)
+    public static float RoundToDecimal(float value, int scale)
     {
-        value *= numberOfDecimals;
+        value *= scale;
         value = ((int)value);
-        value /= numberOfDecimals;
+        value /= scale;
         return value;
     }
     /// <summary>

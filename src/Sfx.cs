@@ -27,7 +27,7 @@ public class Sfx : MonoBehaviour
 		// Spawns at the object tagged AudioListner so spatial sound plays at full volume; a
 		// missing tag throws.
 		GameObject audioListner = GameObject.FindWithTag ("AudioListner");
-		GameObject fxPrefab = Instantiate(sfx);
-		fxPrefab.transform.position = audioListner.transform.position;
+		GameObject sfxInstance = Instantiate(sfx);
+		sfxInstance.transform.position = audioListner.transform.position;
 	}
 }
