@@ -106,7 +106,7 @@ public class AbilityUpgrade : MonoBehaviour {
 
         // Combo Attack slots never show the unequip button, so once one is equipped the slot can
         // only be swapped, not emptied.
-        if (abilityType == "Combo Attack") {
+        if (abilityType == DataManager.comboAttack) {
             buttons[2].SetActive(false);
         }
 

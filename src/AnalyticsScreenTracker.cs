@@ -13,7 +13,7 @@ public class AnalyticsScreenTracker : MonoBehaviour
     {
         trackingInfo = "Player: " + DataManager.GetCharacter();
         trackingInfo += " - Level: " + DataManager.GetStat(DataManager.level);
-        trackingInfo += " - Time: " + TotalGameTime.ParseToTime(DataManager.GetStat("Total Game Time"));
+        trackingInfo += " - Time: " + TotalGameTime.ParseToTime(DataManager.GetStat(TotalGameTime.totalGameTime));
 
         screenViewed = true;
     }
